@@ -31,6 +31,8 @@ namespace RoboMiner2
             // Both checkboxes share one handler and start as opposites, derived from setting_wasd.
             chk_arrows = new Checkbox(Texter.Current.txt[54], !World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
             chk_wasd = new Checkbox(Texter.Current.txt[55], World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
+            this.AddElement(chk_arrows);
+            this.AddElement(chk_wasd);
 
             // These buttons are created but never added to the dialog. Update still places them.
             but_pillar = new Button("SPACE", 0, 0, 0, 0, ClickPillar);
@@ -66,8 +68,8 @@ namespace RoboMiner2
             base.RenderLocal(device, batch, texture, font);
 
             // These labels are fixed English text and are not taken from Texter.
-            this.RenderText(batch, font, "Pillar / Action", 32, 88+0, AlignmentType.Left);
-            this.RenderText(batch, font, "Inventory", 32, 88+40, AlignmentType.Left);
+            this.RenderText(batch, font, "Pillar / Action", this.GlobalX + 32, this.GlobalY + 88 + 0, AlignmentType.Left);
+            this.RenderText(batch, font, "Inventory", this.GlobalX + 32, this.GlobalY + 88 + 40, AlignmentType.Left);
         }
 
         public override void Update(float seconds)

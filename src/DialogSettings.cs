@@ -16,6 +16,7 @@ namespace RoboMiner2
         Checkbox chk_rumble;
         Checkbox chk_camtilt;
         Button but_keymapping;
+        DialogKeyMapping dlg_keymapping = new DialogKeyMapping();
 
         List<Checkbox> chk_lang = new List<Checkbox>();
 
@@ -44,6 +45,9 @@ namespace RoboMiner2
             this.AddElement(chk_minimap);
             this.AddElement(chk_camtilt);
 
+            but_keymapping = new Button(Texter.Current.txt[Texter.TX_KEYMAPPING], 32, 208, (int)((float)this.MaxWidth * 0.5f) - 20, 32, KeyMappingClicked);
+            this.AddElement(but_keymapping);
+
             int i = 0;
             // One checkbox per Texter.Language enum value. Adding a language adds a row, and rows
             // beyond the dialog height are not clipped here.
@@ -61,6 +65,11 @@ namespace RoboMiner2
             }
 
 
+        }
+
+        void KeyMappingClicked(GUIElement sender)
+        {
+            RoboGUI.Current.ShowModal(dlg_keymapping);
         }
 
         void CamTiltChecked(GUIElement sender)
@@ -125,6 +134,7 @@ namespace RoboMiner2
             chk_rumble.Place(32, 88, (int)((float)this.Width * 0.5f) - 20, 32);
             chk_minimap.Place(32, 128, (int)((float)this.Width * 0.5f) - 20, 32);
             chk_camtilt.Place(32, 168, (int)((float)this.Width * 0.5f) - 20, 32);
+            but_keymapping.Place(32, 208, (int)((float)this.Width * 0.5f) - 20, 32);
 
             int i = 0;
             foreach (Checkbox c in chk_lang)
@@ -137,6 +147,7 @@ namespace RoboMiner2
             chk_rumble.Text = Texter.Current.txt[52];
             chk_minimap.Text = Texter.Current.txt[51];
             chk_camtilt.Text = Texter.Current.txt[53];
+            but_keymapping.Text = Texter.Current.txt[Texter.TX_KEYMAPPING];
 
             this.Text = Texter.Current.txt[29];
         }

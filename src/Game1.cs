@@ -75,6 +75,7 @@ namespace RoboMiner2
 
     private void Window_OrientationChanged(object sender, EventArgs e)
     {
+#if ANDROID
       // The cast throws if the sender is not an AndroidGameWindow.
       var window = (Microsoft.Xna.Framework.AndroidGameWindow)sender;
       // LandscapeLeft maps to Landscape and LandscapeRight to ReverseLandscape; any other value
@@ -91,6 +92,7 @@ namespace RoboMiner2
       {
         Activity.RequestedOrientation = Android.Content.PM.ScreenOrientation.Portrait;
       }
+#endif
     }
 
     public bool size_changed = false;

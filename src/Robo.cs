@@ -1,6 +1,8 @@
 using System;
+#if ANDROID
 using Android.OS;
 using Android.Widget;
+#endif
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -23,7 +23,7 @@ namespace RoboMiner2
 
         public void Init(GraphicsDevice device, ContentManager content)
         {
-            Quad q = new Quad(new Vector3(0, 0, -1), new Vector3(0, -1, 0), new Vector3(0, 1, 0), 1);
+            Quad q = new Quad(new Vector3(0, 0, -1), new Vector3(-1, 0, 0), new Vector3(0, 1, 0), 1);
 
             this.vb = new VertexBuffer(device, typeof(ChunkVertexFormat), q.vertices.Count, BufferUsage.WriteOnly);
             this.ib = new IndexBuffer(device, IndexElementSize.SixteenBits, q.indices.Count, BufferUsage.WriteOnly);

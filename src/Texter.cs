@@ -383,6 +383,7 @@ namespace RoboMiner2
                 txt[TX_CAMTILT] = "3D Schwenk";
                 txt[TX_KEYSARROWS] = "Pfeiltasten";
                 txt[TX_KEYSWASD] = "WASD";
+                txt[TX_KEYMAPPING] = "Tastenbelegung";
             }
             else
             {
@@ -511,6 +512,7 @@ namespace RoboMiner2
                 txt[TX_CAMTILT] = "3D Tilt";
                 txt[TX_KEYSARROWS] = "Arrow Keys";
                 txt[TX_KEYSWASD] = "WASD";
+                txt[TX_KEYMAPPING] = "Key Mapping";
             }
         }
     }

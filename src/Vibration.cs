@@ -5,14 +5,22 @@ using Microsoft.Xna.Framework.Input;
 namespace RoboMiner2
 {
   /// <summary>
+  /// Vibration abstraction so the game can trigger haptics without depending on a platform API.
   /// Durations are in milliseconds.
   /// </summary>
   public interface IVibro
   {
     void Single(long duration); // milliseconds
+    /// <summary>
+    /// Durations in pattern are long values, as a platform vibration pattern takes.
+    /// </summary>
     void RepeatPattern(long[] pattern);
     void Reset();
     void Pause(bool state);
+    /// <summary>
+    /// Called each frame with elapsed seconds, for implementations that advance timed
+    /// vibration.
+    /// </summary>
     void Update(float seconds);
   }
 

@@ -350,6 +350,13 @@ namespace RoboMiner.Droid
             {
                 
             }
+
+            void IVibro.Pause (bool state)
+            {
+                if (state && this.vibrator != null) {
+                    vibrator.Cancel ();
+                }
+            }
         }
     }
 }
