@@ -1,28 +1,31 @@
 using Xunit;
 
-// The game keeps static singletons (Game1.Instance, World.Current).
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace RoboMiner2.Tests
 {
-  public class StartTests
-  {
-    [Fact]
-    public void RobotFallsOntoTheSurface()
+    [Collection("game")]
+    public class StartTests
     {
-      using (var game = new Game1())
-      {
-        game.Vibro = new VibrationGamePad();
-        // The robot falls from y = 15 to the surface at y = 1; each frame is one fixed step.
-        for (int i = 0; i < 200 || (i < 900 && World.Current.robo.is_falling); i++)
+        GameFixture fixture;
+
+        public StartTests(GameFixture fixture)
         {
-          game.RunOneFrame();
+            this.fixture = fixture;
         }
-        var robo = World.Current.robo;
-        Assert.Equal(1, robo.PositionWorld.GlobalY);
-        Assert.False(robo.is_falling);
-        Assert.False(robo.IsDead);
-      }
+
+        [Fact]
+        public void RobotFallsFromTheUfoOntoTheSurface()
+        {
+            World.Current.Reset(7, 1, "Robo");
+            Assert.Equal(15, World.Current.robo.PositionWorld.GlobalY);
+
+            // The game's own frames: input, World.Update, World.Render.
+            for (int i = 0; i < 200; i++)
+                fixture.Game.RunOneFrame();
+
+            var robo = World.Current.robo;
+            Assert.Equal(1, robo.PositionWorld.GlobalY);
+            Assert.False(robo.is_falling);
+            Assert.False(robo.IsDead);
+        }
     }
-  }
 }
