@@ -49,12 +49,12 @@ namespace RoboMiner2
         }
 
         /// <summary>
-        /// Turns the pair into radio buttons. The WASD box's state decides the setting, then both
-        /// boxes are resynced so that exactly one stays checked.
+        /// Turns the pair into radio buttons. The clicked box decides the setting (clicking the
+        /// checked one keeps it), then both boxes are resynced so that exactly one stays checked.
         /// </summary>
         void CheckArrows(GUIElement sender)
         {
-            World.Current.setting_wasd = chk_wasd.Checked;
+            World.Current.setting_wasd = sender == chk_wasd;
 
             chk_wasd.Checked = World.Current.setting_wasd;
             chk_arrows.Checked = !World.Current.setting_wasd;

@@ -312,6 +312,7 @@ namespace RoboMiner2
             LevelDrill = 0;
             LevelSensor = 0;
             LevelStorage = 0;
+            LevelParachute = 0;
             stat_hasdiamond = false;
 
             stats = new Statistics();

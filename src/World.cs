@@ -127,11 +127,13 @@ namespace RoboMiner2
         }
 
         /// <summary>
-        /// Null in the sky (rows above 0); outside the mine the shared undrillable wall.
+        /// Null in the sky above the mine (rows above 0); outside the mine's columns, in the sky
+        /// too, the shared undrillable wall, so the robot cannot walk or autorun off the mine.
         /// </summary>
         public ChunkData GetBlock(int x, int y)
         {
-            if (y > 0)
+            bool beside = x < MINE_LEFT || x >= MINE_LEFT + MINE_WIDTH;
+            if (y > 0 && !beside)
                 return null;
             return GetCell(x, y) ?? wall;
         }
@@ -882,6 +884,9 @@ namespace RoboMiner2
                     {
                         var rock = new Rock(0, 0);
                         rock.LoadFromStream(fs);
+                        // Not saved: Update makes a supported rock static again at once, while a
+                        // shaking or falling one goes on.
+                        rock.Static = false;
                         new_rocks.Add(rock);
                     }
                     var new_pillars = new List<Pillar>();
@@ -890,6 +895,7 @@ namespace RoboMiner2
                         var pillar = new Pillar(0, 0);
                         pillar.has_ladder = r.ReadBoolean();
                         pillar.LoadFromStream(fs);
+                        pillar.Static = false;
                         new_pillars.Add(pillar);
                     }
                     var new_dynamites = new List<Dynamite>();
@@ -1134,9 +1140,9 @@ namespace RoboMiner2
 
             // Walls beside and below the mine.
             var wall_color = new Color(80, 80, 85);
-            float height = 20 - mine_bottom;
-            DrawCube(device, Matrix.CreateScale(20, height, 1) * Matrix.CreateTranslation(MINE_LEFT - 10.5f, 0.5f - height / 2, 0), wall_color);
-            DrawCube(device, Matrix.CreateScale(20, height, 1) * Matrix.CreateTranslation(MINE_LEFT + MINE_WIDTH + 9.5f, 0.5f - height / 2, 0), wall_color);
+            float height = 40 - mine_bottom;
+            DrawCube(device, Matrix.CreateScale(20, height, 1) * Matrix.CreateTranslation(MINE_LEFT - 10.5f, 20.5f - height / 2, 0), wall_color);
+            DrawCube(device, Matrix.CreateScale(20, height, 1) * Matrix.CreateTranslation(MINE_LEFT + MINE_WIDTH + 9.5f, 20.5f - height / 2, 0), wall_color);
             DrawCube(device, Matrix.CreateScale(MINE_WIDTH, 20, 1) * Matrix.CreateTranslation(MINE_LEFT + MINE_WIDTH / 2 - 0.5f, -mine_rows - 9.5f, 0), wall_color);
 
             fx.WorldMatrix = Matrix.Identity;
