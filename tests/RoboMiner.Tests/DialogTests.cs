@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static RoboMiner2.Tests.Play;
 
 namespace RoboMiner2.Tests;
 
@@ -13,34 +14,11 @@ public class DialogTests(GameFixture fixture)
 {
     static RoboGUI Gui => World.Current.gui;
 
-    // A private field, looked up through the base classes too.
-    static T Get<T>(object owner, string name)
-    {
-        for (var t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(name);
-    }
-
-    static GUIElement Top => Gui.HasModal ? Get<Stack<GUIElement>>(Gui, "Modal").Peek() : null;
-    static int Code => Get<int>(Top, "code");
+    static GUIElement Top => Gui.HasModal ? Field<Stack<GUIElement>>(Gui, "Modal").Peek() : null;
+    static int Code => Field<int>(Top, "code");
     static void Key(Keys key) => Gui.KeyUpHandler(key);
-    static IsolatedStorageFile Store() => IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
 
-    // Lays the GUI out, then presses and releases at the element's centre in screen pixels.
-    static void Click(GUIElement e)
-    {
-        Gui.Update(0);
-        int x = (int)((e.GlobalX + e.Width / 2f) * RoboGUI.Scale), y = (int)((e.GlobalY + e.Height / 2f) * RoboGUI.Scale);
-        Gui.ClickDownHandler(x, y);
-        Gui.ClickUpHandler(x, y);
-    }
-
-    static void Click(object owner, string button) => Click(Get<GUIElement>(owner, button));
-    static void Click(string button) => Click(Top, button);
+    static void ClickTop(string button) => Click(Top, button);
 
     // Runs with that last save (null: as it is); then drops a save a new game wrote, puts the
     // last save back in memory and file and closes the dialogs.
@@ -73,14 +51,14 @@ public class DialogTests(GameFixture fixture)
         var answers = new List<(int, bool)>();
         box.OKClicked += (code, ok) => { answers.Add((code, ok)); Gui.CloseCurrentModal(); };
 
-        box.Show("a", 11); Click("but_ok");
-        box.Show("b", 12); Click("but_cancel");
+        box.Show("a", 11); ClickTop("but_ok");
+        box.Show("b", 12); ClickTop("but_cancel");
         box.Show("c", 13); Key(Keys.Enter);
         box.Show("d", 14); Key(Keys.Escape);
         // Without cancel only OK is there: a tap where Cancel would be does nothing.
         box.Show("e", 15, false); Click(box, "but_cancel");
         Assert.Same(box, Top);
-        Click("but_ok");
+        ClickTop("but_ok");
 
         Assert.Equal(new[] { (11, true), (12, false), (13, true), (14, false), (15, true) }, answers);
         Assert.False(Gui.HasModal);
@@ -115,9 +93,9 @@ public class DialogTests(GameFixture fixture)
         world.Reset(77, 3, "Robo");
         world.robo.stat_money = 12345;
         Gui.ShowMenu();
-        Click("but_new");
+        ClickTop("but_new");
         Assert.Equal(5, Code);
-        Click("but_ok");
+        ClickTop("but_ok");
         Assert.IsType<InputBox>(Top);
         foreach (var k in new[] { Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Z })
             Key(k);
@@ -125,7 +103,7 @@ public class DialogTests(GameFixture fixture)
         Gui.KeyUpCharHandler('d');
         Key(Keys.Enter);
         Assert.Equal(4, Code);
-        Click("but_cancel"); // no tutorial
+        ClickTop("but_cancel"); // no tutorial
 
         Assert.Equal((false, false, "Zed", 1), (Gui.HasModal, world.Tutorial, world.save_roboname, world.world_level));
         Assert.NotEqual(77, world.world_seed);
@@ -167,7 +145,7 @@ public class DialogTests(GameFixture fixture)
             Assert.IsType<DialogSettings>(Top);
             Gui.CloseCurrentModal();
             Click(menu, "but_exit");
-            Click("but_ok");
+            ClickTop("but_ok");
             Assert.Equal(1, finished);
         }
         finally
@@ -191,9 +169,9 @@ public class DialogTests(GameFixture fixture)
         Play.Cell(0, -2, BlockType.Air);
         world.robo.SetGlobalPosition(5, -3, true);
         Gui.ShowMenu();
-        Click("but_restart");
+        ClickTop("but_restart");
         Assert.Equal(1, Code);
-        Click("but_ok");
+        ClickTop("but_ok");
 
         Assert.Equal((false, 9, 2), (Gui.HasModal, world.world_seed, world.world_level));
         Assert.Equal(kind, world.GetBlock(0, -2).BlockType);
@@ -208,12 +186,12 @@ public class DialogTests(GameFixture fixture)
         var menu = Assert.IsType<DialogMenu>(Top);
         Gui.Update(0);
         foreach (var button in new[] { "but_close", "but_restart", "but_save" })
-            Assert.False(Get<GUIElement>(menu, button).Visible);
+            Assert.False(Field<GUIElement>(menu, button).Visible);
         Key(Keys.Escape);
         Assert.Same(menu, Top);
 
         world.setting_lastsave = "kept.sav";
-        Click("but_close");
+        ClickTop("but_close");
         Assert.False(Gui.HasModal);
         world.Init(fixture.Game.GraphicsDevice, fixture.Game.Content); // with a save nothing opens
         Assert.False(Gui.HasModal);
@@ -229,7 +207,7 @@ public class DialogTests(GameFixture fixture)
         Key(Keys.Escape);
         Assert.Equal((false, -3), (Gui.HasModal, robo.PositionWorld.GlobalY));
         Click(Gui, "but_reset");
-        Click("but_ok");
+        ClickTop("but_ok");
         Assert.Equal((false, 15), (Gui.HasModal, robo.PositionWorld.GlobalY));
 
         robo.SetGlobalPosition(2, -3, true);
@@ -256,8 +234,8 @@ public class DialogTests(GameFixture fixture)
         string soundText = Texter.Current.txt[27];
         Gui.OpenSettings(null);
         var dlg = Top;
-        var boxes = new[] { "chk_sounds", "chk_rumble", "chk_minimap", "chk_camtilt" }.Select(n => Get<Checkbox>(dlg, n)).ToArray();
-        var langs = Get<List<Checkbox>>(dlg, "chk_lang");
+        var boxes = new[] { "chk_sounds", "chk_rumble", "chk_minimap", "chk_camtilt" }.Select(n => Field<Checkbox>(dlg, n)).ToArray();
+        var langs = Field<List<Checkbox>>(dlg, "chk_lang");
         try
         {
             for (int i = 0; i < boxes.Length; i++)
@@ -300,7 +278,7 @@ public class DialogTests(GameFixture fixture)
         var world = Play.NewMine();
         bool before = world.setting_wasd;
         Gui.OpenSettings(null);
-        Click("but_keymapping");
+        ClickTop("but_keymapping");
         var dlg = Assert.IsType<DialogKeyMapping>(Top);
         try
         {
@@ -308,7 +286,7 @@ public class DialogTests(GameFixture fixture)
             foreach (var (box, wasd) in new[] { ("chk_wasd", true), ("chk_wasd", true), ("chk_arrows", false), ("chk_arrows", false) })
             {
                 Click(dlg, box);
-                Assert.Equal((wasd, !wasd), (Get<Checkbox>(dlg, "chk_wasd").Checked, Get<Checkbox>(dlg, "chk_arrows").Checked));
+                Assert.Equal((wasd, !wasd), (Field<Checkbox>(dlg, "chk_wasd").Checked, Field<Checkbox>(dlg, "chk_arrows").Checked));
                 world.setting_wasd = !wasd;
                 world.LoadSettings();
                 Assert.Equal(wasd, world.setting_wasd);
@@ -316,8 +294,8 @@ public class DialogTests(GameFixture fixture)
         }
         finally
         {
-            world.setting_wasd = Get<Checkbox>(dlg, "chk_wasd").Checked = before;
-            Get<Checkbox>(dlg, "chk_arrows").Checked = !before;
+            world.setting_wasd = Field<Checkbox>(dlg, "chk_wasd").Checked = before;
+            Field<Checkbox>(dlg, "chk_arrows").Checked = !before;
             world.SaveSettings();
             Gui.CloseAllModal();
         }

@@ -1,4 +1,6 @@
 using System;
+using System.IO.IsolatedStorage;
+using System.Reflection;
 using Xunit;
 
 // The game keeps static singletons (Game1.Instance, World.Current).
@@ -70,6 +72,39 @@ namespace RoboMiner2.Tests
                     Cell(x, y, BlockType.Dirt);
                 }
         }
+
+        /// <summary>
+        /// A private field, looked up through the base classes too.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (var t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null)
+                    return (T)f.GetValue(owner);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        /// <summary>
+        /// Lays the GUI out, then presses and releases at the element's centre in screen pixels.
+        /// </summary>
+        public static void Click(GUIElement e)
+        {
+            var gui = World.Current.gui;
+            gui.Update(0);
+            int x = (int)((e.GlobalX + e.Width / 2f) * RoboGUI.Scale), y = (int)((e.GlobalY + e.Height / 2f) * RoboGUI.Scale);
+            gui.ClickDownHandler(x, y);
+            gui.ClickUpHandler(x, y);
+        }
+
+        public static void Click(object owner, string button) => Click(Field<GUIElement>(owner, button));
+
+        /// <summary>
+        /// The game's isolated store (that of the entry assembly, the test host).
+        /// </summary>
+        public static IsolatedStorageFile Store() => IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
 
         /// <summary>
         /// Sets a cell directly, without the rules that clearing a cell runs.

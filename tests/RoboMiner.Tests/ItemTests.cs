@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
+using static RoboMiner2.Tests.Play;
 
 namespace RoboMiner2.Tests
 {
@@ -14,27 +15,6 @@ namespace RoboMiner2.Tests
         const int SPENT = Robo.Statistics.STAT_SPENT;
 
         static RoboGUI Gui => World.Current.gui;
-
-        static T Field<T>(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        static void Click(object owner, string button)
-        {
-            Gui.Update(0);
-            var b = Field<Button>(owner, button);
-            Assert.True(b.Visible, button + " is hidden");
-            int x = (int)((b.GlobalX + b.Width / 2f) * RoboGUI.Scale), y = (int)((b.GlobalY + b.Height / 2f) * RoboGUI.Scale);
-            Gui.ClickDownHandler(x, y);
-            Gui.ClickUpHandler(x, y);
-        }
 
         static DialogShop OpenShop()
         {

@@ -5,6 +5,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using Xunit;
+using static RoboMiner2.Tests.Play;
 
 namespace RoboMiner2.Tests
 {
@@ -44,7 +45,6 @@ namespace RoboMiner2.Tests
             World.Current.gui.CloseAllModal();
         }
 
-        static IsolatedStorageFile Store() => IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
         static bool Exists(string f) { using (var s = Store()) return s.FileExists(f); }
         static byte[] Read(string f)
         {
@@ -55,31 +55,9 @@ namespace RoboMiner2.Tests
             using (var s = Store()) using (var fs = s.OpenFile(f, FileMode.Create)) fs.Write(data, 0, data.Length);
         }
 
-        static T Field<T>(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
         static RoboGUI Gui => World.Current.gui;
         static MessageBox Msg => Field<MessageBox>(Gui, "msg_test");
         static DialogLoad LoadDialog => Field<DialogLoad>(Gui, "dlg_load");
-
-        /// <summary>Lays the top dialog out, then presses and releases at the button's centre.</summary>
-        static void Click(object owner, string button)
-        {
-            Gui.Update(0);
-            var b = Field<Button>(owner, button);
-            Assert.True(b.Visible, button + " is hidden");
-            int x = (int)((b.GlobalX + b.Width / 2f) * RoboGUI.Scale), y = (int)((b.GlobalY + b.Height / 2f) * RoboGUI.Scale);
-            Gui.ClickDownHandler(x, y);
-            Gui.ClickUpHandler(x, y);
-        }
 
         /// <summary>Opens the load dialog and flips its pages until the file shows.</summary>
         static DialogLoad ShowInLoadDialog(string file)
