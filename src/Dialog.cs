@@ -53,6 +53,16 @@ namespace RoboMiner2
         }
 
         /// <summary>
+        /// Moves ContentOffset by step through count pages, wrapping at both ends.
+        /// </summary>
+        protected void FlipPage(int step, int count)
+        {
+            this.ContentOffset += step;
+            if (this.ContentOffset < 0) this.ContentOffset = count - 1;
+            if (this.ContentOffset >= count) this.ContentOffset = 0;
+        }
+
+        /// <summary>
         /// Escape closes the dialog, as the close button does (and only while that is shown);
         /// Left/Right flip the pages of a dialog with arrows.
         /// </summary>

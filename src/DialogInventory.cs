@@ -53,16 +53,12 @@ namespace RoboMiner2
 
         protected override void ClickLeft(GUIElement sender)
         {
-            base.ClickLeft(sender);
-            this.ContentOffset--;
-            if (this.ContentOffset < 0) this.ContentOffset = this.owned.Count - 1;
+            FlipPage(-1, this.owned.Count);
         }
 
         protected override void ClickRight(GUIElement sender)
         {
-            base.ClickRight(sender);
-            this.ContentOffset++;
-            if (this.ContentOffset >= this.owned.Count) this.ContentOffset = 0;
+            FlipPage(1, this.owned.Count);
         }
 
         void ClickUse(GUIElement sender)

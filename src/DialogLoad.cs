@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -51,7 +50,7 @@ namespace RoboMiner2
         /// </summary>
         public void Refill()
         {
-            using (var store = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null))
+            using (var store = World.GetStore())
             {
                 this.savegame_filenames = store.GetFileNames("*.sav").OrderBy(f => f).ToList();
             }
@@ -68,18 +67,12 @@ namespace RoboMiner2
 
         protected override void ClickLeft(GUIElement sender)
         {
-            base.ClickLeft(sender);
-            this.ContentOffset--;
-            // Wraps from the first file to the last one.
-            if (this.ContentOffset < 0) this.ContentOffset = this.savegame_filenames.Count - 1;
+            FlipPage(-1, this.savegame_filenames.Count);
         }
 
         protected override void ClickRight(GUIElement sender)
         {
-            base.ClickRight(sender);
-            this.ContentOffset++;
-            // Wraps from the last file to the first one.
-            if (this.ContentOffset >= this.savegame_filenames.Count) this.ContentOffset = 0;
+            FlipPage(1, this.savegame_filenames.Count);
         }
 
         public override void Update(float seconds)

@@ -30,16 +30,12 @@ namespace RoboMiner2
 
         protected override void ClickLeft(GUIElement sender)
         {
-            base.ClickLeft(sender);
-            this.ContentOffset--;
-            if (this.ContentOffset < 0) this.ContentOffset = this.max_offset;
+            FlipPage(-1, this.max_offset + 1);
         }
 
         protected override void ClickRight(GUIElement sender)
         {
-            base.ClickRight(sender);
-            this.ContentOffset++;
-            if (this.ContentOffset > this.max_offset) this.ContentOffset = 0;
+            FlipPage(1, this.max_offset + 1);
         }
 
         /// <summary>

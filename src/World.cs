@@ -270,7 +270,7 @@ namespace RoboMiner2
             var random = new Random(seed);
 
             int depth = DiamondDepth(level);
-            CreateChunks(depth, (Chunk.SIZE - 1 + depth + ROWS_BELOW_DIAMOND + 1) / Chunk.SIZE);
+            SetMine(CreateChunks((Chunk.SIZE - 1 + depth + ROWS_BELOW_DIAMOND + 1) / Chunk.SIZE), depth);
             rocks.Clear();
             pillars.Clear();
             dynamites.Clear();
@@ -322,14 +322,23 @@ namespace RoboMiner2
                 gui.reset_camera = true;
         }
 
-        void CreateChunks(int depth, int chunk_rows)
+        static Chunk[,] CreateChunks(int chunk_rows)
         {
-            mine_bottom = -(depth + ROWS_BELOW_DIAMOND);
-            mine_rows = chunk_rows * Chunk.SIZE;
-            chunks = new Chunk[MINE_WIDTH / Chunk.SIZE, chunk_rows];
-            for (int cx = 0; cx < chunks.GetLength(0); cx++)
+            var created = new Chunk[MINE_WIDTH / Chunk.SIZE, chunk_rows];
+            for (int cx = 0; cx < created.GetLength(0); cx++)
                 for (int cy = 0; cy < chunk_rows; cy++)
-                    chunks[cx, cy] = new Chunk(MINE_LEFT + cx * Chunk.SIZE, -cy * Chunk.SIZE);
+                    created[cx, cy] = new Chunk(MINE_LEFT + cx * Chunk.SIZE, -cy * Chunk.SIZE);
+            return created;
+        }
+
+        /// <summary>
+        /// Makes these chunks the mine, for a diamond at this depth.
+        /// </summary>
+        void SetMine(Chunk[,] mine, int depth)
+        {
+            chunks = mine;
+            mine_bottom = -(depth + ROWS_BELOW_DIAMOND);
+            mine_rows = mine.GetLength(1) * Chunk.SIZE;
         }
 
         void AddGems()
@@ -570,22 +579,25 @@ namespace RoboMiner2
             }
         }
 
+        /// <summary>
+        /// While the full map shows, a key or tap closes it; while the tutorial runs, it advances.
+        /// Returns whether the input was taken so.
+        /// </summary>
+        bool CloseMapOrAdvanceTutorial()
+        {
+            if (map_visible)
+                map_visible = false;
+            else if (Tutorial)
+                NextTutorialStep();
+            else
+                return false;
+            return true;
+        }
+
         public void KeyDown(GameKey key)
         {
-            if (gui.HasModal)
+            if (gui.HasModal || CloseMapOrAdvanceTutorial())
                 return;
-
-            if (map_visible)
-            {
-                map_visible = false;
-                return;
-            }
-
-            if (Tutorial)
-            {
-                NextTutorialStep();
-                return;
-            }
 
             switch (key)
             {
@@ -627,20 +639,8 @@ namespace RoboMiner2
         /// </summary>
         public void MouseLeftDown(int x, int y)
         {
-            if (gui.ClickDownHandler(x, y))
+            if (gui.ClickDownHandler(x, y) || CloseMapOrAdvanceTutorial())
                 return;
-
-            if (map_visible)
-            {
-                map_visible = false;
-                return;
-            }
-
-            if (Tutorial)
-            {
-                NextTutorialStep();
-                return;
-            }
 
             Vector3 robo_screen = Project(robo.PositionLate + Up * 0.5f);
             float cell = Math.Max(1, Math.Abs(Project(robo.PositionLate + Up * 0.5f + Vector3.UnitX).X - robo_screen.X));
@@ -687,7 +687,10 @@ namespace RoboMiner2
         const string SETTINGS_FILE = "settings.txt";
         const string SAVE_MAGIC = "RM2SAVE1";
 
-        static IsolatedStorageFile GetStore()
+        /// <summary>
+        /// The store of settings and saves, which the load dialog lists too.
+        /// </summary>
+        public static IsolatedStorageFile GetStore()
         {
             return IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
         }
@@ -858,13 +861,7 @@ namespace RoboMiner2
                     int depth = DiamondDepth(level);
                     if (level < 1 || chunk_rows * Chunk.SIZE < depth + ROWS_BELOW_DIAMOND + 1 || chunk_rows > 1000)
                         throw new InvalidDataException("bad mine size");
-                    var old_chunks = chunks;
-                    int old_rows = mine_rows, old_bottom = mine_bottom;
-                    CreateChunks(depth, chunk_rows);
-                    var new_chunks = chunks;
-                    chunks = old_chunks;
-                    mine_rows = old_rows;
-                    mine_bottom = old_bottom;
+                    var new_chunks = CreateChunks(chunk_rows);
                     foreach (var chunk in new_chunks)
                         for (int a = 0; a < Chunk.SIZE; a++)
                             for (int b = 0; b < Chunk.SIZE; b++)
@@ -923,8 +920,7 @@ namespace RoboMiner2
                     tutorial_step = Math.Min(Math.Max(step, 0), Texter.Current.txt_tutorial.Length - 1);
                     world_diamond = diamond;
                     noise = new FastNoise(seed);
-                    CreateChunks(depth, chunk_rows);
-                    chunks = new_chunks;
+                    SetMine(new_chunks, depth);
                     rocks = new_rocks;
                     pillars = new_pillars;
                     dynamites = new_dynamites;

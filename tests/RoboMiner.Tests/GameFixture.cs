@@ -104,7 +104,7 @@ namespace RoboMiner2.Tests
         /// <summary>
         /// The game's isolated store (that of the entry assembly, the test host).
         /// </summary>
-        public static IsolatedStorageFile Store() => IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
+        public static IsolatedStorageFile Store() => World.GetStore();
 
         /// <summary>
         /// Sets a cell directly, without the rules that clearing a cell runs.
