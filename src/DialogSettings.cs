@@ -81,8 +81,8 @@ namespace RoboMiner2
         }
 
         /// <summary>
-        /// Makes the language boxes act as radio buttons. Clicking the current language does
-        /// nothing, so re-initialising the text is skipped.
+        /// Makes the language boxes act as radio buttons. Clicking the current language only
+        /// checks its box again, so re-initialising the text is skipped.
         /// </summary>
         void LangClicked(GUIElement sender)
         {
@@ -99,6 +99,8 @@ namespace RoboMiner2
                 Texter.Current.Init(l);
                 World.Current.SaveSettings();
             }
+            else
+                ((Checkbox)sender).Checked = true;
         }
 
         void RumbleChecked(GUIElement sender)

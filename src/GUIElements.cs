@@ -342,7 +342,7 @@ namespace RoboMiner2
 					break;
 				case DockType.Bottom:
 					LocalX = Margin.left;
-					LocalY = Parent.Height - Height - Margin.bottom+Margin.top;
+					LocalY = Parent.Height - Height - Margin.bottom;
 					Width = Parent.Width - Margin.left - Margin.right;
 					break;
 				case DockType.Left:
@@ -614,14 +614,13 @@ namespace RoboMiner2
 		}
 		public override void RenderLocal(GraphicsDevice device, SpriteBatch batch, Texture2D texture,SpriteFont font)
 		{
-			// The fill fraction is clamped to at most 1 but not below 0. The guard tests Value >
-			// 0, not Value > Minimum, and Maximum equal to Minimum divides by zero.
+			// The fill fraction is clamped to 0..1. Maximum equal to Minimum divides by zero.
 			float val = Value - Minimum;
 			float max = Maximum - Minimum;
 			float progress = 0;
 			if(val>max)
 				val = max;
-			if (Value > 0)
+			if (val > 0)
 			{
 				progress = val * 100.0f / max / 100.0f;
 			}

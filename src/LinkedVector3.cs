@@ -40,23 +40,24 @@ namespace RoboMiner2
         }
 
         /// <summary>
-        /// Rotates around the current local X axis, which already includes earlier rotations.
+        /// Rotates around the current local X axis, which already includes earlier rotations, so
+        /// this turn is applied after them.
         /// </summary>
         public void RotateLocalX(float angle)
         {
-            Rotation *= Quaternion.CreateFromAxisAngle(XAxis, angle);
+            Rotation = Quaternion.CreateFromAxisAngle(XAxis, angle) * Rotation;
             UpdateAxis();
         }
 
         public void RotateLocalY(float angle)
         {
-            Rotation *= Quaternion.CreateFromAxisAngle(YAxis, angle);
+            Rotation = Quaternion.CreateFromAxisAngle(YAxis, angle) * Rotation;
             UpdateAxis();
         }
 
         public void RotateLocalZ(float angle)
         {
-            Rotation *= Quaternion.CreateFromAxisAngle(ZAxis, angle);
+            Rotation = Quaternion.CreateFromAxisAngle(ZAxis, angle) * Rotation;
             UpdateAxis();
         }
 

@@ -99,13 +99,13 @@ namespace RoboMiner2
         //climb along the ladder until it ends
         public void InstantLadder(int ydir)
         {
-            // The loop stops when the ladder ends or when a move kills the robot through running
-            // out of energy. Without the death check it would keep spending energy on a dead
-            // robot.
+            // The loop stops when the ladder ends, when a move kills the robot through running
+            // out of energy, or when Move does not move it (falling, or no ladder to climb from).
             while (PositionWorld.IsLadder(0, ydir))
             {
+                int y = PositionWorld.GlobalY;
                 Move(0, ydir);
-                if (IsDead)
+                if (IsDead || PositionWorld.GlobalY == y)
                     break;
             }
 
@@ -1079,6 +1079,7 @@ namespace RoboMiner2
         {
             stats.AddDeathCrushed();
             IsDead = true;
+            drilling = false;
             World.Current.speech.SetText(8);
             World.Current.PlayRoboCrush();
         }

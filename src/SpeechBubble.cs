@@ -104,8 +104,8 @@ namespace RoboMiner2
         public void Render(GraphicsDevice device, Vector2 ScreenPosition)
         {
             // _target is only built by UpdateData, so that must run before the first visible
-            // Render.
-            if (!Visible || state <= 0) return;
+            // Render. A hidden bubble is still drawn while it shrinks and fades out.
+            if (state <= 0) return;
             Rectangle re = new Rectangle();
             // The offset scales with state so the bubble grows out of the anchor point instead of
             // from its top-left corner.

@@ -35,11 +35,11 @@ namespace RoboMiner2
 
         static public void AddCircle(Vector3 position, Vector3 normal, float radius, Color color)
         {
-            // The start vector is the normal crossed with a fixed skew axis; its length follows
-            // the normal's length and the angle between them, not radius.
-            Vector3 fwr = Vector3.Cross(Vector3.Normalize(new Vector3(1, -1, 0.3f)), normal);
+            // The start vector is the normal crossed with a fixed skew axis, scaled to radius.
+            normal = Vector3.Normalize(normal);
+            Vector3 fwr = Vector3.Normalize(Vector3.Cross(Vector3.Normalize(new Vector3(1, -1, 0.3f)), normal)) * radius;
             // 18 steps of 20 degrees each make the full circle.
-            Matrix rot = Matrix.CreateFromAxisAngle(normal, MathHelper.ToRadians(360f / 20));
+            Matrix rot = Matrix.CreateFromAxisAngle(normal, MathHelper.ToRadians(20));
             for (int i = 0; i < 360/20; i++)
             {
                 lines.Add(new VertexPositionColor(position + fwr, color));
@@ -49,7 +49,7 @@ namespace RoboMiner2
                 lines.Add(new VertexPositionColor(position + fwr, color));
             }
 
-            // overshoot to close the circle
+            // one more step, over the first segment again
             lines.Add(new VertexPositionColor(position + fwr, color));
             fwr = Vector3.TransformNormal(fwr, rot);
             lines.Add(new VertexPositionColor(position + fwr, color));

@@ -55,17 +55,16 @@ namespace RoboMiner2
       {
         if (!paused)
         {
-          if (pattern_on)
-          {
-            GamePad.SetVibration(PlayerIndex.One, 0, 0);
-            paused = true;
-          }
-          else
-          {
-            GamePad.SetVibration(PlayerIndex.One, 1, 1);
-            paused = false;
-          }
+          GamePad.SetVibration(PlayerIndex.One, 0, 0);
+          paused = true;
         }
+      }
+      else if (paused)
+      {
+        // Resumes where the pattern stood: motors on again only in an on segment.
+        if (pattern_on)
+          GamePad.SetVibration(PlayerIndex.One, 1, 1);
+        paused = false;
       }
     }
 
@@ -117,6 +116,8 @@ namespace RoboMiner2
           if (pattern_index >= pattern.Length)
           {
             pattern_index = 0;
+            // Each pass starts with vibration on, also after an odd number of durations.
+            pattern_on = false;
 
             if ((pattern_repeat == 1) || (pattern_repeat < 0))
             {

@@ -236,6 +236,8 @@ public class DialogTests(GameFixture fixture)
         var dlg = Top;
         var boxes = new[] { "chk_sounds", "chk_rumble", "chk_minimap", "chk_camtilt" }.Select(n => Field<Checkbox>(dlg, n)).ToArray();
         var langs = Field<List<Checkbox>>(dlg, "chk_lang");
+        string keysText = Field<GUIElement>(dlg, "but_keymapping").Text;
+        Assert.NotEmpty(keysText);
         try
         {
             for (int i = 0; i < boxes.Length; i++)
@@ -255,6 +257,7 @@ public class DialogTests(GameFixture fixture)
             Gui.Update(0);
             Assert.NotEqual(soundText, boxes[0].Text);
             Assert.Equal(Texter.Current.txt[27], boxes[0].Text);
+            Assert.NotEqual(keysText, Field<GUIElement>(dlg, "but_keymapping").Text);
             Texter.Current.Init(lang);
             world.LoadSettings();
             Assert.Equal(other, Texter.Current.CurrentLanguage);

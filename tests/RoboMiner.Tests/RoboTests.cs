@@ -133,6 +133,12 @@ namespace RoboMiner2.Tests
             At(0, -2);
             Tap(W.gui.Width - 42, W.gui.Height / 2 - 80, true);   // ladder up button
             At(0, 1);
+            Tap(W.gui.Width - 42, W.gui.Height / 2 + 80, true);
+            Key(GameKey.Down);                         // drills out of the ladder's foot
+            Until(() => R.is_falling);
+            Tap(W.gui.Width - 42, W.gui.Height / 2 - 80, true);   // no climb while falling
+            Play.Frames(30);
+            At(0, -3);
         }
 
         [Fact]

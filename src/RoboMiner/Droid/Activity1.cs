@@ -296,10 +296,10 @@ namespace RoboMiner.Droid
             // Editing Text, show keyboard
             if (val) {
                 var imm = Application.GetSystemService ("input_method") as InputMethodManager;
-                imm.ShowSoftInput (g, ShowFlags.Forced);
-                // Forced show followed by a toggle; the toggle may hide the keyboard again if the
-                // show already worked.
-                imm.ToggleSoftInput (ShowFlags.Forced, HideSoftInputFlags.ImplicitOnly);
+                // The toggle is only the fallback: after a forced show that worked it would hide
+                // the keyboard again.
+                if (!imm.ShowSoftInput (g, ShowFlags.Forced))
+                    imm.ToggleSoftInput (ShowFlags.Forced, HideSoftInputFlags.ImplicitOnly);
                 // Otherwise, Hide
             } else {
                 var imm = Application.GetSystemService ("input_method") as InputMethodManager;
