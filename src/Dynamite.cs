@@ -63,6 +63,7 @@ namespace RoboMiner2
 										 // The robot dies if it stands in any cell of the blast
 										 // square, including the dynamite's own cell.
 										 world.robo.IsDead = true;
+										 world.robo.drilling = false;
 										 world.robo.stats.AddDeathExploded();
 									 }
 									 

@@ -335,6 +335,7 @@ namespace RoboMiner2
             IsDead = false;
             is_moving = false;
             is_falling = false;
+            freefall = parachute_active = false;
             drilling = false;
             dir = 0;
 

@@ -236,6 +236,14 @@ namespace RoboMiner2.Tests
             Play.Frames(150);
             Assert.Equal(1, R.PositionWorld.GlobalY);
             Assert.False(R.IsDead);
+
+            Shaft(30, 0);                              // a reset asked for in a long fall
+            Until(() => R.freefall);
+            Tap(34, 72, true);
+            W.gui.KeyUpHandler(Microsoft.Xna.Framework.Input.Keys.Enter);
+            Play.Frames(150);
+            Assert.Equal(1, R.PositionWorld.GlobalY);   // beside the shaft
+            Assert.False(R.IsDead);
         }
 
         [Fact]
