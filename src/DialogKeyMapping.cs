@@ -29,8 +29,8 @@ namespace RoboMiner2
             this.ContentOffset = -1;
 
             // Both checkboxes share one handler and start as opposites, derived from setting_wasd.
-            chk_arrows = new Checkbox(Texter.Current.txt[54], !World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
-            chk_wasd = new Checkbox(Texter.Current.txt[55], World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
+            chk_arrows = new Checkbox(Texter.Current.txt[Texter.TX_KEYSARROWS], !World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
+            chk_wasd = new Checkbox(Texter.Current.txt[Texter.TX_KEYSWASD], World.Current.setting_wasd, 0, 0, 0, 0, CheckArrows);
             this.AddElement(chk_arrows);
             this.AddElement(chk_wasd);
 

@@ -88,11 +88,11 @@ namespace RoboMiner2
 
             // Labels are refreshed every frame so that a language change takes effect without
             // rebuilding the dialog.
-            but_new.Text = Texter.Current.txt[32];
-            but_restart.Text = Texter.Current.txt[33];
-            but_exit.Text = Texter.Current.txt[34];
-            but_load.Text = Texter.Current.txt[16];
-            but_save.Text = Texter.Current.txt[35];
+            but_new.Text = Texter.Current.txt[Texter.TX_BNEWGAME];
+            but_restart.Text = Texter.Current.txt[Texter.TX_BRESTART];
+            but_exit.Text = Texter.Current.txt[Texter.TX_BEXIT];
+            but_load.Text = Texter.Current.txt[Texter.TX_LOADGAME];
+            but_save.Text = Texter.Current.txt[Texter.TX_BSAVE];
 
             but_restart.Visible = World.Current.setting_lastsave.Length > 0;
             but_save.Visible = World.Current.setting_lastsave.Length > 0;

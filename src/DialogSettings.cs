@@ -35,10 +35,10 @@ namespace RoboMiner2
             this.Dock = DockType.Fill;
             this.ContentOffset = -1;
 
-            chk_sounds = new Checkbox(Texter.Current.txt[27], World.Current.setting_sound, 32, 48, (int)((float)this.MaxWidth * 0.5f) - 20, 32, SoundsChecked);
-            chk_rumble = new Checkbox(Texter.Current.txt[52], World.Current.setting_rumble, 32, 48 + 40, (int)((float)this.MaxWidth * 0.5f) - 20, 32, RumbleChecked);
-            chk_minimap = new Checkbox(Texter.Current.txt[51], World.Current.setting_minimap, 32, 48 + 80, (int)((float)this.MaxWidth * 0.5f) - 20, 32, MiniMapChecked);
-            chk_camtilt = new Checkbox(Texter.Current.txt[53], World.Current.setting_camtilt, 32, 48 + 120, (int)((float)this.MaxWidth * 0.5f) - 20, 32, CamTiltChecked);
+            chk_sounds = new Checkbox(Texter.Current.txt[Texter.TX_SOUNDS], World.Current.setting_sound, 32, 48, (int)((float)this.MaxWidth * 0.5f) - 20, 32, SoundsChecked);
+            chk_rumble = new Checkbox(Texter.Current.txt[Texter.TX_VIBRATE], World.Current.setting_rumble, 32, 48 + 40, (int)((float)this.MaxWidth * 0.5f) - 20, 32, RumbleChecked);
+            chk_minimap = new Checkbox(Texter.Current.txt[Texter.TX_MINIMAP], World.Current.setting_minimap, 32, 48 + 80, (int)((float)this.MaxWidth * 0.5f) - 20, 32, MiniMapChecked);
+            chk_camtilt = new Checkbox(Texter.Current.txt[Texter.TX_CAMTILT], World.Current.setting_camtilt, 32, 48 + 120, (int)((float)this.MaxWidth * 0.5f) - 20, 32, CamTiltChecked);
 
             this.AddElement(chk_sounds);
             this.AddElement(chk_rumble);
@@ -145,13 +145,13 @@ namespace RoboMiner2
                 i++;
             }
 
-            chk_sounds.Text = Texter.Current.txt[27];
-            chk_rumble.Text = Texter.Current.txt[52];
-            chk_minimap.Text = Texter.Current.txt[51];
-            chk_camtilt.Text = Texter.Current.txt[53];
+            chk_sounds.Text = Texter.Current.txt[Texter.TX_SOUNDS];
+            chk_rumble.Text = Texter.Current.txt[Texter.TX_VIBRATE];
+            chk_minimap.Text = Texter.Current.txt[Texter.TX_MINIMAP];
+            chk_camtilt.Text = Texter.Current.txt[Texter.TX_CAMTILT];
             but_keymapping.Text = Texter.Current.txt[Texter.TX_KEYMAPPING];
 
-            this.Text = Texter.Current.txt[29];
+            this.Text = Texter.Current.txt[Texter.TX_SETTINGS];
         }
     }
 }

@@ -65,9 +65,9 @@ namespace RoboMiner2
 
                     this.RenderText(batch, font, world.save_roboname, this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
 
-                    this.RenderText(batch, font, Texter.Current.txt[37], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
-                    this.RenderText(batch, font, Texter.Current.txt[38], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
-                    this.RenderText(batch, font, Texter.Current.txt[40], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_CURLEVEL], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_CURDEPTH], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_CURDIAMOND], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
 
                     this.RenderText(batch, font, world.world_level.ToString("0"), this.GlobalX + this.Width-64, this.GlobalY + 60, AlignmentType.Right);
                     // Displayed depth is GlobalY - 1, so the row with GlobalY 1 shows as 0m.
@@ -79,56 +79,56 @@ namespace RoboMiner2
                 // Pages 1 and 2 share row labels. Page 1 reads the current run's stats and page 2
                 // reads the all-time totals.
                 case 1:
-                    this.RenderText(batch, font, Texter.Current.txt[41], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_CURRENTSTATS], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
 
-                    this.RenderText(batch, font,Texter.Current.txt[43],this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[44], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[45], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_MAXDEPTH],this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DIGGED], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_MAXMONEY], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
 
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.DIST_DOWN].ToString("0")+"m", this.GlobalX + this.Width-64, this.GlobalY + 60, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.SCORE].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.MONEY].ToString("0")+"$", this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_MAXDEPTH].ToString("0")+"m", this.GlobalX + this.Width-64, this.GlobalY + 60, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_DIGGED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_MONEY].ToString("0")+"$", this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
 
                     break;
                 case 2:
-                    this.RenderText(batch, font, Texter.Current.txt[42], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_ALLTIMESTATS], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
 
-                    this.RenderText(batch, font,Texter.Current.txt[43],  this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[44], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[45], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_MAXDEPTH],  this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DIGGED], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_MAXMONEY], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
 
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.DIST_DOWN].ToString("0")+"m", this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.SCORE].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.MONEY].ToString("0")+"$", this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_MAXDEPTH].ToString("0")+"m", this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_DIGGED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_MONEY].ToString("0")+"$", this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
                     
                     break;
                 // Pages 3 and 4 show the same four counters, for the current run and for all time.
                 case 3:
-                    this.RenderText(batch, font, Texter.Current.txt[39]+" / "+Texter.Current.txt[41], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DEATHS]+" / "+Texter.Current.txt[Texter.TX_CURRENTSTATS], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
 
-                    this.RenderText(batch, font,Texter.Current.txt[46], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[47], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[48], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
-                    this.RenderText(batch, font,Texter.Current.txt[49], this.GlobalX + 64, this.GlobalY + 60 + 120, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DFALLEN], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DCRUSHED], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DEXPLODED], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
+                    this.RenderText(batch, font,Texter.Current.txt[Texter.TX_DENERGY], this.GlobalX + 64, this.GlobalY + 60 + 120, AlignmentType.Left);
 
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.DEPTH].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.BLOCKS_DOWN].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.DIAMONDS].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.current[(int)Stat.FUEL].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 120, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_FALLEN].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_CRUSHED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_EXPLODED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.current[Robo.Statistics.STAT_OUTOFENERGY].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 120, AlignmentType.Right);
 
                     break;
                 case 4:
-                    this.RenderText(batch, font, Texter.Current.txt[39] + " / " + Texter.Current.txt[42], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DEATHS] + " / " + Texter.Current.txt[Texter.TX_ALLTIMESTATS], this.GlobalX + 32, this.GlobalY + 10, AlignmentType.Left);
 
-                    this.RenderText(batch, font, Texter.Current.txt[46], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
-                    this.RenderText(batch, font, Texter.Current.txt[47], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
-                    this.RenderText(batch, font, Texter.Current.txt[48], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
-                    this.RenderText(batch, font, Texter.Current.txt[49], this.GlobalX + 64, this.GlobalY + 60 + 120, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DFALLEN], this.GlobalX + 64, this.GlobalY + 60, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DCRUSHED], this.GlobalX + 64, this.GlobalY + 60 + 40, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DEXPLODED], this.GlobalX + 64, this.GlobalY + 60 + 80, AlignmentType.Left);
+                    this.RenderText(batch, font, Texter.Current.txt[Texter.TX_DENERGY], this.GlobalX + 64, this.GlobalY + 60 + 120, AlignmentType.Left);
 
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.DEPTH].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.BLOCKS_DOWN].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.DIAMONDS].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
-                    this.RenderText(batch, font, world.robo.stats.alltime[(int)Stat.FUEL].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 120, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_FALLEN].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_CRUSHED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 40, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_EXPLODED].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 80, AlignmentType.Right);
+                    this.RenderText(batch, font, world.robo.stats.alltime[Robo.Statistics.STAT_OUTOFENERGY].ToString("0"), this.GlobalX + this.Width - 64, this.GlobalY + 60 + 120, AlignmentType.Right);
 
                     break;
             }

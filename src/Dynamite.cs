@@ -58,7 +58,7 @@ namespace RoboMiner2
 
 									 if (world.robo.PositionWorld.SameAs(check))
 									 {
-										 World.Current.speech.SetText(8);
+										 World.Current.speech.SetText(Texter.TX_OUCH);
 										 
 										 // The robot dies if it stands in any cell of the blast
 										 // square, including the dynamite's own cell.

@@ -397,7 +397,7 @@ namespace RoboMiner2
                 //plant it into undestroyable block
                 if (block == null || block.Moveable)
                 {
-                    World.Current.speech.SetText(26, World.Current.save_roboname);   /*You place a bomb*/
+                    World.Current.speech.SetText(Texter.TX_RUNRUN, World.Current.save_roboname);   /*You place a bomb*/
                     World.Current.AddDynamite(PositionWorld, ITEM_NUM);
                     inventory[ITEM_NUM]--;
                 }
@@ -411,7 +411,7 @@ namespace RoboMiner2
 
             if (stat_ladders <= 0)
             {
-                World.Current.speech.Text = Texter.Current.txt[4];
+                World.Current.speech.Text = Texter.Current.txt[Texter.TX_NOLADDERS];
                 return;
             }
             var type = PositionWorld.GetBlockType();
@@ -445,7 +445,7 @@ namespace RoboMiner2
 
             if (stat_pillars <= 0)
             {
-                World.Current.speech.Text = Texter.Current.txt[5];
+                World.Current.speech.Text = Texter.Current.txt[Texter.TX_NOPILLARS];
                 return;
             }
 
@@ -478,7 +478,7 @@ namespace RoboMiner2
                 //umrtie vycerpanim baterky
                 if (stat_energy <= 0 && !IsDead)
                 {
-                    World.Current.speech.SetText(6);
+                    World.Current.speech.SetText(Texter.TX_NOENERGY);
                     IsDead = true;
                     stats.AddDeathEnergy();
                 }
@@ -499,7 +499,7 @@ namespace RoboMiner2
             else
                 if (PositionWorld.GlobalY == 2 && !World.Current.Tutorial)
             {
-                World.Current.speech.TextID = 30;
+                World.Current.speech.TextID = Texter.TX_LETSGO;
             }
 
             is_moving = true;
@@ -542,7 +542,7 @@ namespace RoboMiner2
 
                 if (total_gain > 0)
                 {
-                    World.Current.speech.SetText(7, total_gain.ToString());
+                    World.Current.speech.SetText(Texter.TX_EARNED, total_gain.ToString());
                     World.Current.PlayCash();
                 }
 
@@ -690,7 +690,7 @@ namespace RoboMiner2
             // below warns on the pickup that fills it.
             if (ores_amount >= cfg_maxstorage)
             {
-                World.Current.speech.SetText(11);
+                World.Current.speech.SetText(Texter.TX_OREWASTED);
                 return;
             }
 
@@ -699,7 +699,7 @@ namespace RoboMiner2
 
             if (ores_amount >= cfg_maxstorage)
             {
-                World.Current.speech.SetText(12);
+                World.Current.speech.SetText(Texter.TX_OREFULL);
             }
         }
 
@@ -794,7 +794,7 @@ namespace RoboMiner2
                             freefall = true;
                             if (!parachute_active)
                             {
-                                World.Current.speech.SetText(0);
+                                World.Current.speech.SetText(Texter.TX_AAAH);
                                 World.Current.PlayScream();
                             }
                         }
@@ -848,7 +848,7 @@ namespace RoboMiner2
                     //umrtie vycerpanim baterky
                     if (stat_energy <= 0)
                     {
-                        World.Current.speech.SetText(6);
+                        World.Current.speech.SetText(Texter.TX_NOENERGY);
                         drilling = false;
                         IsDead = true;
                         stats.AddDeathEnergy();
@@ -1081,7 +1081,7 @@ namespace RoboMiner2
             stats.AddDeathCrushed();
             IsDead = true;
             drilling = false;
-            World.Current.speech.SetText(8);
+            World.Current.speech.SetText(Texter.TX_OUCH);
             World.Current.PlayRoboCrush();
         }
 

@@ -323,32 +323,32 @@ namespace RoboMiner2
 
         private void LoadSaveGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[20], 7);
+            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYLOAD], 7);
         }
 
         private void DeleteSaveGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[19], 6);
+            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYDELETE], 6);
         }
 
         public void NewGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[14], 5);
+            msg_test.Show(Texter.Current.txt[Texter.TX_NEWGAME], 5);
         }
 
         public void AskTutorial()
         {
-            msg_test.Show(Texter.Current.txt[13], 4);
+            msg_test.Show(Texter.Current.txt[Texter.TX_TUTORIAL], 4);
         }
 
         public void ShowLoadError()
         {
-            msg_test.Show(Texter.Current.txt[24], 8, false);
+            msg_test.Show(Texter.Current.txt[Texter.TX_LOADERROR], 8, false);
         }
 
         public void CreateNewGame()
         {
-            dlg_input.Show(Texter.Current.txt[23], World.Current.save_roboname, 1);
+            dlg_input.Show(Texter.Current.txt[Texter.TX_NAMEROBOT], World.Current.save_roboname, 1);
         }
 
         /// <summary>
@@ -357,7 +357,7 @@ namespace RoboMiner2
         /// </summary>
         async void AsyncWaitRoboName()
         {
-            string answer = await KeyboardInput.Show(Texter.Current.txt[23], "", World.Current.save_roboname);
+            string answer = await KeyboardInput.Show(Texter.Current.txt[Texter.TX_NAMEROBOT], "", World.Current.save_roboname);
             if (answer == null)
                 dlg_input.Cancel();
             else
@@ -531,12 +531,12 @@ namespace RoboMiner2
             if (World.Current.robo.IsDead)
                 World.Current.robo.Reset();
             else
-                msg_test.Show(Texter.Current.txt[1], 3);            
+                msg_test.Show(Texter.Current.txt[Texter.TX_RESETROBO], 3);            
         }
 
         public void Save(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[36], 9);
+            msg_test.Show(Texter.Current.txt[Texter.TX_OVERWRITE], 9);
         }
 
         public void Load(GUIElement sender)
@@ -546,12 +546,12 @@ namespace RoboMiner2
 
         public void RestartMine(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[2], 1);
+            msg_test.Show(Texter.Current.txt[Texter.TX_RESTARTMINE], 1);
         }
 
         public void ExitGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[3], 2);
+            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYEXIT], 2);
         }
 
         void But_battery_Click(GUIElement sender)

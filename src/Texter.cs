@@ -265,23 +265,21 @@ namespace RoboMiner2
                 txt_upgrade[4] = "Fallschirm Upgrade";
 
                 // %0 receives the amount. The "$" follows it directly in the text.
-                txt_boxes[0] = "Ich habe %0$ bekommen!";
-                txt_boxes[1] = "Ich habe Leitern bekommen!";
-                txt_boxes[2] = "Ich habe Pfeiler bekommen!";
-                txt_boxes[3] = "Etwas Karte wurde enthüllt!";
-                txt_boxes[4] = "Ein Scanner erscheint!";
+                txt_boxes[BOX_MONEY] = "Ich habe %0$ bekommen!";
+                txt_boxes[BOX_LADDER] = "Ich habe Leitern bekommen!";
+                txt_boxes[BOX_PILLAR] = "Ich habe Pfeiler bekommen!";
+                txt_boxes[BOX_MAP] = "Etwas Karte wurde enthüllt!";
+                txt_boxes[BOX_SCANNER] = "Ein Scanner erscheint!";
                 
                 // %0 receives the count of sticks.
-                txt_boxes[6] = "Ich habe %0 Dynamit erhalten!";
-                txt_boxes[7] = "Ich habe %0 großes Dynamit erhalten!";
-                txt_boxes[8] = "Ich habe unglaubliche %0$ erhalten!";
-                txt_boxes[5] = "Ich habe einen Diamantenscanner erhalten!";
+                txt_boxes[BOX_DYNA1] = "Ich habe %0 Dynamit erhalten!";
+                txt_boxes[BOX_DYNA2] = "Ich habe %0 großes Dynamit erhalten!";
+                txt_boxes[BOX_BIGMONEY] = "Ich habe unglaubliche %0$ erhalten!";
+                txt_boxes[BOX_SCANNERITEM] = "Ich habe einen Diamantenscanner erhalten!";
                 
                 // Slot 5 is set after 8 above, so every index 0 to 9 is filled before this line.
                 txt_boxes[BOX_DUCK] = "Nur eine Gummiente .. wertlos";
 
-                // Slots 11 to 22 below are addressed through TX_ constants whose values are 11 to
-                // 22. Changing those constants would move these names.
                 txt_orenames[1] = "Kohle";
                 txt_orenames[2] = "Eisen";
                 txt_orenames[3] = "Nickel";
@@ -292,18 +290,18 @@ namespace RoboMiner2
                 txt_orenames[8] = "Gold";
                 txt_orenames[9] = "Uran";
                 txt_orenames[10] = "Amethyst";
-                txt_orenames[TX_OREWASTED] = "Citrin";
-                txt_orenames[TX_OREFULL] = "Rubin";
-                txt_orenames[TX_TUTORIAL] = "Saphir";
-                txt_orenames[TX_NEWGAME] = "Smaragd";
-                txt_orenames[TX_USEITEM] = "Diamant";
-                txt_orenames[TX_LOADGAME] = "Obsidian";
-                txt_orenames[TX_LOAD] = "Dilithium";
-                txt_orenames[TX_DELETE] = "Kryptonit";
-                txt_orenames[TX_REALLYDELETE] = "Adamantium";
-                txt_orenames[TX_REALLYLOAD] = "Tiberium";
-                txt_orenames[TX_TOOEXPENSIVE] = "Herdstein";
-                txt_orenames[TX_BUY] = "Antimaterie";
+                txt_orenames[11] = "Citrin";
+                txt_orenames[12] = "Rubin";
+                txt_orenames[13] = "Saphir";
+                txt_orenames[14] = "Smaragd";
+                txt_orenames[15] = "Diamant";
+                txt_orenames[16] = "Obsidian";
+                txt_orenames[17] = "Dilithium";
+                txt_orenames[18] = "Kryptonit";
+                txt_orenames[19] = "Adamantium";
+                txt_orenames[20] = "Tiberium";
+                txt_orenames[21] = "Herdstein";
+                txt_orenames[22] = "Antimaterie";
 
                 // A fresh array replaces the one-element placeholder. Its length is the tutorial's
                 // step count and must match between languages.
@@ -400,16 +398,16 @@ namespace RoboMiner2
 
                 // Must fill the same indices as the German branch, so switching language leaves no
                 // stale text behind.
-                txt_boxes[0] = "I got %0$!";
-                txt_boxes[1] = "I got ladders!";
-                txt_boxes[2] = "I got pillars!";
-                txt_boxes[3] = " Some map was revealed!";
-                txt_boxes[4] = "A diamond scanner appeared!";
+                txt_boxes[BOX_MONEY] = "I got %0$!";
+                txt_boxes[BOX_LADDER] = "I got ladders!";
+                txt_boxes[BOX_PILLAR] = "I got pillars!";
+                txt_boxes[BOX_MAP] = " Some map was revealed!";
+                txt_boxes[BOX_SCANNER] = "A diamond scanner appeared!";
                 
-                txt_boxes[6] = "I got %0 dynamite!";
-                txt_boxes[7] = "I got %0 big dynamite!";
-                txt_boxes[8] = "I got a whopping %0$!";
-                txt_boxes[5] = "I got a diamond scanner!";
+                txt_boxes[BOX_DYNA1] = "I got %0 dynamite!";
+                txt_boxes[BOX_DYNA2] = "I got %0 big dynamite!";
+                txt_boxes[BOX_BIGMONEY] = "I got a whopping %0$!";
+                txt_boxes[BOX_SCANNERITEM] = "I got a diamond scanner!";
                 txt_boxes[BOX_DUCK] = "Just a rubberduck .. worthless";
 
                 txt_orenames[1] = "Coal";
@@ -422,18 +420,18 @@ namespace RoboMiner2
                 txt_orenames[8] = "Gold";
                 txt_orenames[9] = "Uranium";
                 txt_orenames[10] = "Amethyst";
-                txt_orenames[TX_OREWASTED] = "Citrin";
-                txt_orenames[TX_OREFULL] = "Ruby";
-                txt_orenames[TX_TUTORIAL] = "Saphir";
-                txt_orenames[TX_NEWGAME] = "Smaragd";
-                txt_orenames[TX_USEITEM] = "Diamond";
-                txt_orenames[TX_LOADGAME] = "Obsidian";
-                txt_orenames[TX_LOAD] = "Dilithium";
-                txt_orenames[TX_DELETE] = "Cryptonid";
-                txt_orenames[TX_REALLYDELETE] = "Adamantium";
-                txt_orenames[TX_REALLYLOAD] = "Tiberium";
-                txt_orenames[TX_TOOEXPENSIVE] = "Hearthstone";
-                txt_orenames[TX_BUY] = "Antimatter";
+                txt_orenames[11] = "Citrin";
+                txt_orenames[12] = "Ruby";
+                txt_orenames[13] = "Saphir";
+                txt_orenames[14] = "Smaragd";
+                txt_orenames[15] = "Diamond";
+                txt_orenames[16] = "Obsidian";
+                txt_orenames[17] = "Dilithium";
+                txt_orenames[18] = "Cryptonid";
+                txt_orenames[19] = "Adamantium";
+                txt_orenames[20] = "Tiberium";
+                txt_orenames[21] = "Hearthstone";
+                txt_orenames[22] = "Antimatter";
                 
                 // Same step count and order as the German tutorial. Lines are shown in sequence,
                 // and "\n" forces a line break.
