@@ -37,11 +37,11 @@ namespace RoboMiner2
             var block = pos.GetBlock();
             if (block.BlockType == ChunkData.BLOCK_AIR)
             {
-                block.BlockType = ChunkData.BLOCK_LADER;
+                block.BlockType = ChunkData.BLOCK_LADDER;
             }
-            else if (block.BlockType == ChunkData.BLOCK_FOREST)
+            else if (block.BlockType == ChunkData.BLOCK_PILLAR)
             {
-                block.BlockType = ChunkData.BLOCK_CACTUS;
+                block.BlockType = ChunkData.BLOCK_PILLAR_LADDER;
                 var pillar = World.Current.FindPillar(pos);
                 if (pillar != null)
                     pillar.has_ladder = true;
@@ -53,9 +53,9 @@ namespace RoboMiner2
         {
             var block = pos.GetBlock();
             var pillar = new Pillar(pos);
-            pillar.has_ladder = block.BlockType == ChunkData.BLOCK_LADER;
+            pillar.has_ladder = block.BlockType == ChunkData.BLOCK_LADDER;
             World.Current.pillars.Add(pillar);
-            block.BlockType = pillar.has_ladder ? ChunkData.BLOCK_CACTUS : ChunkData.BLOCK_FOREST;
+            block.BlockType = pillar.has_ladder ? ChunkData.BLOCK_PILLAR_LADDER : ChunkData.BLOCK_PILLAR;
             dirty = true;
         }
 
@@ -70,7 +70,7 @@ namespace RoboMiner2
                 return false;
 
             World.Current.pillars.Remove(pillar);
-            pos.SetBlockType(0, 0, pillar.has_ladder ? ChunkData.BLOCK_LADER : ChunkData.BLOCK_AIR);
+            pos.SetBlockType(0, 0, pillar.has_ladder ? ChunkData.BLOCK_LADDER : ChunkData.BLOCK_AIR);
             return true;
         }
 
@@ -106,14 +106,14 @@ namespace RoboMiner2
                     var type = (BlockType)cell.BlockType;
                     var c = new Vector3(X + a, Y - b, 0);
 
-                    if (type == BlockType.Air || type == BlockType.Forest)
+                    if (type == BlockType.Air || type == BlockType.Pillar)
                         continue;
 
                     if (!cell.Revealed)
                     {
                         AddBox(vertices, c - new Vector3(0.5f), c + new Vector3(0.5f), COLOR_HIDDEN);
                     }
-                    else if (type == BlockType.Lader || type == BlockType.Cactus)
+                    else if (type == BlockType.Ladder || type == BlockType.PillarLadder)
                     {
                         AddBox(vertices, c + new Vector3(-0.35f, -0.5f, -0.3f), c + new Vector3(-0.25f, 0.5f, -0.2f), COLOR_LADDER);
                         AddBox(vertices, c + new Vector3(0.25f, -0.5f, -0.3f), c + new Vector3(0.35f, 0.5f, -0.2f), COLOR_LADDER);

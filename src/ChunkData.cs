@@ -3,19 +3,18 @@ using Microsoft.Xna.Framework;
 namespace RoboMiner2
 {
     /// <summary>
-    /// Kinds of cells. Entity is a cell held by a rock or a falling pillar, Forest a pillar and
-    /// Cactus a pillar standing in a ladder.
+    /// Kinds of cells. Entity is a cell held by a rock or a falling pillar.
     /// </summary>
     enum BlockType : byte
     {
         Air = 0,
         Dirt = 1,
         Bedrock = 2,
-        Lader = 3,
+        Ladder = 3,
         Entity = 4,
         Box = 5,
-        Cactus = 6,
-        Forest = 7,
+        PillarLadder = 6,
+        Pillar = 7,
     }
 
     /// <summary>
@@ -24,9 +23,9 @@ namespace RoboMiner2
     class ChunkData
     {
         public const byte BLOCK_AIR = (byte)RoboMiner2.BlockType.Air;
-        public const byte BLOCK_LADER = (byte)RoboMiner2.BlockType.Lader;
-        public const byte BLOCK_CACTUS = (byte)RoboMiner2.BlockType.Cactus;
-        public const byte BLOCK_FOREST = (byte)RoboMiner2.BlockType.Forest;
+        public const byte BLOCK_LADDER = (byte)RoboMiner2.BlockType.Ladder;
+        public const byte BLOCK_PILLAR_LADDER = (byte)RoboMiner2.BlockType.PillarLadder;
+        public const byte BLOCK_PILLAR = (byte)RoboMiner2.BlockType.Pillar;
 
         public const int ORETYPE_MAX = 22;
 
@@ -84,7 +83,7 @@ namespace RoboMiner2
 
         RoboMiner2.BlockType Kind { get { return (RoboMiner2.BlockType)BlockType; } }
 
-        public bool Solid { get { return Kind != RoboMiner2.BlockType.Air && Kind != RoboMiner2.BlockType.Lader; } }
+        public bool Solid { get { return Kind != RoboMiner2.BlockType.Air && Kind != RoboMiner2.BlockType.Ladder; } }
 
         public bool CanWalkAbove { get { return Kind != RoboMiner2.BlockType.Air; } }
 
@@ -92,13 +91,13 @@ namespace RoboMiner2
         {
             get
             {
-                return Kind == RoboMiner2.BlockType.Air || Kind == RoboMiner2.BlockType.Lader ||
-                       Kind == RoboMiner2.BlockType.Forest || Kind == RoboMiner2.BlockType.Cactus;
+                return Kind == RoboMiner2.BlockType.Air || Kind == RoboMiner2.BlockType.Ladder ||
+                       Kind == RoboMiner2.BlockType.Pillar || Kind == RoboMiner2.BlockType.PillarLadder;
             }
         }
 
         public bool Drillable { get { return Kind == RoboMiner2.BlockType.Dirt || Kind == RoboMiner2.BlockType.Box; } }
 
-        public bool FallFromHere { get { return Kind == RoboMiner2.BlockType.Air || Kind == RoboMiner2.BlockType.Forest; } }
+        public bool FallFromHere { get { return Kind == RoboMiner2.BlockType.Air || Kind == RoboMiner2.BlockType.Pillar; } }
     }
 }

@@ -416,7 +416,7 @@ namespace RoboMiner2
             }
             var type = PositionWorld.GetBlockType();
 
-            if (type == ChunkData.BLOCK_AIR || type == ChunkData.BLOCK_FOREST)
+            if (type == ChunkData.BLOCK_AIR || type == ChunkData.BLOCK_PILLAR)
             {
                 World.Current.PlayClick();
 
@@ -430,11 +430,11 @@ namespace RoboMiner2
             if (is_falling || IsDead || PositionWorld.GlobalY > 0)
                 return;
 
-            // Standing in a forest or cactus cell picks the pillar back up instead of placing one.
+            // Standing in a pillar cell picks the pillar back up instead of placing one.
             // The count is capped at cfg_maxpilars, so a pickup at the cap is lost.
             var srdce = PositionWorld.GetBlock();
             if (srdce != null)
-                if (srdce.BlockType == ChunkData.BLOCK_FOREST || srdce.BlockType == ChunkData.BLOCK_CACTUS)
+                if (srdce.BlockType == ChunkData.BLOCK_PILLAR || srdce.BlockType == ChunkData.BLOCK_PILLAR_LADDER)
                 {
                     //pick up pilar
                     if (PositionWorld.Chunk.RemovePillar(PositionWorld))
@@ -454,7 +454,7 @@ namespace RoboMiner2
             {
                 var type = PositionWorld.GetBlockType();
 
-                if (type == ChunkData.BLOCK_AIR || type == ChunkData.BLOCK_LADER)
+                if (type == ChunkData.BLOCK_AIR || type == ChunkData.BLOCK_LADDER)
                 {
                     World.Current.PlayClick();
 
@@ -662,12 +662,12 @@ namespace RoboMiner2
                     if (block == null || block.Moveable)
                     {
                         // Moving up places a ladder first. The robot then only rises if it stands
-                        // on a ladder or a cactus cell, so with no ladders left it stays put.
+                        // on a ladder, with or without a pillar, so with no ladders left it stays put.
                         PlaceLadder();
 
                         //check if you can move here (only when on platform or ladder)
                         var type = PositionWorld.GetBlockType();  //check on current block
-                        if (type == ChunkData.BLOCK_LADER || type == ChunkData.BLOCK_CACTUS)
+                        if (type == ChunkData.BLOCK_LADDER || type == ChunkData.BLOCK_PILLAR_LADDER)
                             MoveBlockPosition(0, y, true);
                     }
                 }

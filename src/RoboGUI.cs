@@ -770,8 +770,9 @@ namespace RoboMiner2
             but_parachute.Visible = world.robo.is_falling && world.robo.falling_blockcount > 1 && !world.robo.parachute_active && world.robo.stat_parachutes > 0;
 
             int block_type = world.robo.PositionWorld.GetBlockType(0,0);
-            // Block types 3 and 6 show both ladder buttons unless the robot is dead.
-            but_fullup.Visible = but_fulldn.Visible = !world.robo.IsDead && (block_type == 3 || block_type == 6);
+            // A ladder cell, with or without a pillar, shows both ladder buttons unless the robot
+            // is dead.
+            but_fullup.Visible = but_fulldn.Visible = !world.robo.IsDead && (block_type == ChunkData.BLOCK_LADDER || block_type == ChunkData.BLOCK_PILLAR_LADDER);
 
             if (but_parachute.Visible)
             {

@@ -871,7 +871,7 @@ namespace RoboMiner2
                                 cell.OreType = r.ReadByte();
                                 cell.health = r.ReadSingle();
                                 cell.Revealed = r.ReadBoolean();
-                                if (cell.BlockType > (byte)BlockType.Forest || cell.OreType > ChunkData.ORETYPE_MAX)
+                                if (cell.BlockType > (byte)BlockType.Pillar || cell.OreType > ChunkData.ORETYPE_MAX)
                                     throw new InvalidDataException("bad cell");
                                 chunk.cells[a, b] = cell;
                             }

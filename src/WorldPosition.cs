@@ -83,7 +83,7 @@ namespace RoboMiner2
         public bool IsLadder(int dx, int dy)
         {
             int type = GetBlockType(dx, dy);
-            return type == ChunkData.BLOCK_LADER || type == ChunkData.BLOCK_CACTUS;
+            return type == ChunkData.BLOCK_LADDER || type == ChunkData.BLOCK_PILLAR_LADDER;
         }
     }
 }

@@ -140,7 +140,7 @@ namespace RoboMiner2.Tests
                 Play.Cell(x, -4, BlockType.Air);
             Play.Cell(-1, -3, BlockType.Entity);
             w.rocks.Add(new Rock(-1, -3));
-            Play.Cell(-2, -2, BlockType.Forest);
+            Play.Cell(-2, -2, BlockType.Pillar);
             w.pillars.Add(new Pillar(-2, -2));
             w.AddScanner(new WorldPosition(2, -4));
             for (int a = 0; a < 3; a++)

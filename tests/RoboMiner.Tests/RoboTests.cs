@@ -126,7 +126,7 @@ namespace RoboMiner2.Tests
             Key(GameKey.Up); Key(GameKey.Up);
             At(0, 0);
             Assert.Equal(ladders - 2, R.stat_ladders);
-            Assert.Equal(BlockType.Lader, Type(0, -2));
+            Assert.Equal(BlockType.Ladder, Type(0, -2));
             Key(GameKey.Up);                           // from row 0 onto the surface
             At(0, 1);
             Tap(W.gui.Width - 42, W.gui.Height / 2 + 80, true);   // ladder down button
@@ -165,7 +165,7 @@ namespace RoboMiner2.Tests
             Assert.False(rock.Static);                 // woken by the dug cell
             int pillars = R.stat_pillars;
             Key(GameKey.Space);
-            Assert.Equal(BlockType.Forest, Type(1, -1));
+            Assert.Equal(BlockType.Pillar, Type(1, -1));
             Assert.Equal(pillars - 1, R.stat_pillars);
             Play.Frames(120);
             Assert.True(rock.Static);
@@ -307,9 +307,9 @@ namespace RoboMiner2.Tests
             Assert.Equal(Said(Texter.TX_NOPILLARS), W.speech.Text);
             R.stat_pillars = 1;
             Key(GameKey.Space);                        // a pillar in a ladder keeps it
-            Assert.Equal(BlockType.Cactus, Type(0, -2));
+            Assert.Equal(BlockType.PillarLadder, Type(0, -2));
             Key(GameKey.Space);
-            Assert.Equal(BlockType.Lader, Type(0, -2));
+            Assert.Equal(BlockType.Ladder, Type(0, -2));
             Assert.Equal(1, R.stat_pillars);
         }
 
