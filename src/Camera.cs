@@ -70,15 +70,14 @@ namespace RoboMiner2
             LookAt.X += x;
 		}
 
-        public void RotateZ (float a)
+        public void RotateY (float a)
 		{
-            // Rotates about the Y axis, even though the method name says Z; the angles add up
-            // across calls.
+            // Rotates about the Y axis; the angles add up across calls.
             Matrix mtx = Matrix.CreateFromAxisAngle(new Vector3(0, 1, 0), a);
             dir = Vector3.TransformNormal(dir, mtx);
 		}
 
-        public void SetRotationZ(float a)
+        public void SetRotationY(float a)
         {
             Matrix mtx = Matrix.CreateFromAxisAngle(new Vector3(0, 1, 0), a);
             // Starts from the default direction, so the angle is absolute rather than added to the

@@ -441,7 +441,7 @@ namespace RoboMiner2
         {
           // Old minus new, scaled by the frame time: a 30-pixel drag at 1/60 s rotates by 0.5.
           int dx = ms_old.Position.X - ms.Position.X;
-          World.Current.camera.RotateZ(dx * seconds);
+          World.Current.camera.RotateY(dx * seconds);
         }
         // Scrolling in a direction that raises ScrollWheelValue gives a negative value; a rise of
         // 120 at 1/60 s lowers Zoom by 2.

@@ -23,7 +23,7 @@ namespace RoboMiner2
 
         public static int[] item_costs = new int[]
         {
-            ITEM_NONE,
+            0,
             1000,
             3000,
             500,
@@ -432,9 +432,9 @@ namespace RoboMiner2
 
             // Standing in a pillar cell picks the pillar back up instead of placing one.
             // The count is capped at cfg_maxpilars, so a pickup at the cap is lost.
-            var srdce = PositionWorld.GetBlock();
-            if (srdce != null)
-                if (srdce.BlockType == ChunkData.BLOCK_PILLAR || srdce.BlockType == ChunkData.BLOCK_PILLAR_LADDER)
+            var block = PositionWorld.GetBlock();
+            if (block != null)
+                if (block.BlockType == ChunkData.BLOCK_PILLAR || block.BlockType == ChunkData.BLOCK_PILLAR_LADDER)
                 {
                     //pick up pilar
                     if (PositionWorld.Chunk.RemovePillar(PositionWorld))
@@ -572,7 +572,7 @@ namespace RoboMiner2
 
         public void UpdateTilt()
         {
-            World.Current.camera.SetRotationZ(dir * tilt);
+            World.Current.camera.SetRotationY(dir * tilt);
         }
 
 
@@ -587,7 +587,7 @@ namespace RoboMiner2
             // The camera tilts even when the move is then refused because the robot is falling or
             // dead.
             if (x != 0)
-                World.Current.camera.SetRotationZ(-x * tilt);
+                World.Current.camera.SetRotationY(-x * tilt);
 
             if (is_falling || IsDead)
             {
@@ -762,7 +762,7 @@ namespace RoboMiner2
                 //falling speed
 
                 if (!parachute_active)
-                    falling_counter += seconds * ENERGY_COST_DRILL_PERSECOND;
+                    falling_counter += seconds * 10.0f;
                 else
                     falling_counter += seconds * 2.5f;
 
@@ -1123,7 +1123,7 @@ namespace RoboMiner2
                                             //drilling wiggle
             if (drilling)
             {
-                float drillval = (float)drillticker.val * 0.05f;
+                float drillval = drillticker.val * 0.05f;
                 if (drills_sideways)
                     offset_body.X = drillval;
                 else
@@ -1165,7 +1165,7 @@ namespace RoboMiner2
             if (drilling)
             {
 
-                mdrillhead_final *= Matrix.CreateTranslation(World.Left * (float)drillticker.val * 0.2f);
+                mdrillhead_final *= Matrix.CreateTranslation(World.Left * drillticker.val * 0.2f);
 
                 //wiggling
                 Matrix trans = Matrix.CreateRotationZ(drillrotz.ASin(0.5f)) *
