@@ -476,7 +476,7 @@ namespace RoboMiner2
         }
 
 
-        World.Current.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+        World.Current.Update(seconds);
       }
 
       // Runs even while inactive, so the base game components still update.
@@ -499,7 +499,6 @@ namespace RoboMiner2
       fx_trace.LightingEnabled = false;
       fx_trace.TextureEnabled = false;
       fx_trace.VertexColorEnabled = true;
-      fx_trace.LightingEnabled = false;
       fx_trace.CurrentTechnique.Passes[0].Apply();
 
       // Vertices are taken in pairs as separate lines; with an odd count the last vertex is not

@@ -44,7 +44,7 @@ namespace RoboMiner2
         // Sub-Elements
         GUIElement gui_top;
         GUIElement gui_bot;
-        Progress progress_test1;
+        Progress progress_energy;
         public Button but_placepillar;
         Button but_inventory;
         static public Color DLGCOLOR = new Color(25, 25, 25, 200);
@@ -73,7 +73,7 @@ namespace RoboMiner2
         Label label_parachutes;
         Image label_parachutes_image;
         Label label_money;
-        MessageBox msg_test;
+        MessageBox msg_confirm;
         InputBox dlg_input;
 
         // Colors
@@ -164,12 +164,12 @@ namespace RoboMiner2
 
                 // The energy bar goes into the top bar even though the bottom bar was just
                 // created.
-                progress_test1 = new Progress(42, 10, 128, 32);
-                gui_top.AddElement(progress_test1);
+                progress_energy = new Progress(42, 10, 128, 32);
+                gui_top.AddElement(progress_energy);
 
                 // Placed 10 units to the right of the energy bar; it is never added to a
                 // container, so only its Text is refreshed.
-                label_money = new Label(progress_test1.LocalX + progress_test1.Width + 10, 10, 128, 32);
+                label_money = new Label(progress_energy.LocalX + progress_energy.Width + 10, 10, 128, 32);
                 label_money.Text = "1000";
 
                 // Button Inventory
@@ -212,7 +212,7 @@ namespace RoboMiner2
             {
                 // Load
                 dlg_load = new DialogLoad();
-                // Both actions go through a confirm box; the work happens in Msg_test_OKClicked
+                // Both actions go through a confirm box; the work happens in Msg_confirm_OKClicked
                 // under codes 6 and 7.
                 dlg_load.ClickDelete += DeleteSaveGame;
                 dlg_load.ClickLoad += LoadSaveGame;
@@ -228,10 +228,10 @@ namespace RoboMiner2
                 AddElement(but_shop);
 
                 // One shared message box for every yes/no question; the code passed to Show picks
-                // the branch in Msg_test_OKClicked.
-                msg_test = new MessageBox("");
-                msg_test.Color = DLGCOLOR;
-                msg_test.OKClicked += Msg_test_OKClicked;
+                // the branch in Msg_confirm_OKClicked.
+                msg_confirm = new MessageBox("");
+                msg_confirm.Color = DLGCOLOR;
+                msg_confirm.OKClicked += Msg_confirm_OKClicked;
 
                 dlg_inventory = new DialogInventory();
                 dlg_shop = new DialogShop();
@@ -323,27 +323,27 @@ namespace RoboMiner2
 
         private void LoadSaveGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYLOAD], 7);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_REALLYLOAD], 7);
         }
 
         private void DeleteSaveGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYDELETE], 6);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_REALLYDELETE], 6);
         }
 
         public void NewGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_NEWGAME], 5);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_NEWGAME], 5);
         }
 
         public void AskTutorial()
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_TUTORIAL], 4);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_TUTORIAL], 4);
         }
 
         public void ShowLoadError()
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_LOADERROR], 8, false);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_LOADERROR], 8, false);
         }
 
         public void CreateNewGame()
@@ -376,10 +376,10 @@ namespace RoboMiner2
         }
 
         /// <summary>
-        /// Reply to msg_test, keyed by the code given to Show: 1 reset world, 2 quit, 3 reset
+        /// Reply to msg_confirm, keyed by the code given to Show: 1 reset world, 2 quit, 3 reset
         /// robot, 4 tutorial, 5 new game, 6 delete, 7 load, 8 load error, 9 save.
         /// </summary>
-        void Msg_test_OKClicked(int code, bool ok)
+        void Msg_confirm_OKClicked(int code, bool ok)
         {
             switch (code)
             {
@@ -503,7 +503,7 @@ namespace RoboMiner2
                                 this.CloseCurrentModal();
                                 // A save error opens a new box with code 999, which lands in the
                                 // default branch and only closes it.
-                                msg_test.Show("SAVE ERROR:\n" + World.Current.last_save_error, 999, false);
+                                msg_confirm.Show("SAVE ERROR:\n" + World.Current.last_save_error, 999, false);
                             }
                             else
                             {
@@ -531,12 +531,12 @@ namespace RoboMiner2
             if (World.Current.robo.IsDead)
                 World.Current.robo.Reset();
             else
-                msg_test.Show(Texter.Current.txt[Texter.TX_RESETROBO], 3);            
+                msg_confirm.Show(Texter.Current.txt[Texter.TX_RESETROBO], 3);            
         }
 
         public void Save(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_OVERWRITE], 9);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_OVERWRITE], 9);
         }
 
         public void Load(GUIElement sender)
@@ -546,12 +546,12 @@ namespace RoboMiner2
 
         public void RestartMine(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_RESTARTMINE], 1);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_RESTARTMINE], 1);
         }
 
         public void ExitGame(GUIElement sender)
         {
-            msg_test.Show(Texter.Current.txt[Texter.TX_REALLYEXIT], 2);
+            msg_confirm.Show(Texter.Current.txt[Texter.TX_REALLYEXIT], 2);
         }
 
         void But_battery_Click(GUIElement sender)
@@ -609,7 +609,6 @@ namespace RoboMiner2
 
         public void Resize(GraphicsDevice device)
         {
-            int target_width = device.Viewport.Width;
             // Fixes the height at 384 units; for example a 1920x1080 viewport gives Scale 2.8125
             // and a width of 682 units.
             Scale = device.Viewport.Height / 384f;
@@ -707,20 +706,20 @@ namespace RoboMiner2
             World world = World.Current;
 
             // Battery Progress
-            progress_test1.Minimum = 0;
-            progress_test1.Maximum = world.robo.cfg_energymax;
+            progress_energy.Minimum = 0;
+            progress_energy.Maximum = world.robo.cfg_energymax;
 
-            progress_test1.Value = world.robo.stat_energy;
+            progress_energy.Value = world.robo.stat_energy;
             // Under 15% energy the bar turns red and flashes.
             if (world.robo.RoboEnergyPercent < 15)
             {
-                progress_test1.ColorProgress = Color.Red;
-                progress_test1.Flashing = true;
+                progress_energy.ColorProgress = Color.Red;
+                progress_energy.Flashing = true;
             }
             else
             {
-                progress_test1.ColorProgress = Color.Green;
-                progress_test1.Flashing = false;                
+                progress_energy.ColorProgress = Color.Green;
+                progress_energy.Flashing = false;                
             }
 
 

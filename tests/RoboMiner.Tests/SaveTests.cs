@@ -56,7 +56,7 @@ namespace RoboMiner2.Tests
         }
 
         static RoboGUI Gui => World.Current.gui;
-        static MessageBox Msg => Field<MessageBox>(Gui, "msg_test");
+        static MessageBox Msg => Field<MessageBox>(Gui, "msg_confirm");
         static DialogLoad LoadDialog => Field<DialogLoad>(Gui, "dlg_load");
 
         /// <summary>Opens the load dialog and flips its pages until the file shows.</summary>
