@@ -76,11 +76,11 @@ namespace RoboMiner2
         {
             base.Update(seconds);
 
-            chk_arrows.Place(32, 48, (int)((float)this.Width * 0.5f) - 20, 32);
-            chk_wasd.Place((int)((float)this.Width * 0.5f) + 32, 48, (int)((float)this.Width * 0.5f) - 20, 32);
+            chk_arrows.Place(32, 48, (int)(this.Width * 0.5f) - 20, 32);
+            chk_wasd.Place((int)(this.Width * 0.5f) + 32, 48, (int)(this.Width * 0.5f) - 20, 32);
 
-            but_pillar.Place((int)((float)this.Width * 0.5f) + 32, 48 +40, (int)((float)this.Width * 0.5f) - 20, 32);
-            but_inventory.Place((int)((float)this.Width * 0.5f) + 32, 48 + 40*2, (int)((float)this.Width * 0.5f) - 20, 32);
+            but_pillar.Place((int)(this.Width * 0.5f) + 32, 48 +40, (int)(this.Width * 0.5f) - 20, 32);
+            but_inventory.Place((int)(this.Width * 0.5f) + 32, 48 + 40*2, (int)(this.Width * 0.5f) - 20, 32);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace RoboMiner2
 
             // Half the dialog width minus a gutter, so two button columns fit side by side. With
             // MaxWidth 512 this gives w = 236.
-            int w = (int)((float)this.MaxWidth * 0.5f) - 20;
+            int w = (int)(this.MaxWidth * 0.5f) - 20;
 
             but_new = new Button("New Game", 10, 32, w, 64, RoboGUI.Current.NewGame);
             this.AddElement(but_new);
@@ -69,7 +69,7 @@ namespace RoboMiner2
 
         public override void Update(float seconds)
         {
-            int w = (int)((float)this.Width * 0.5f) - 20;
+            int w = (int)(this.Width * 0.5f) - 20;
 
             but_new.Place(10, 32, w, 64);
             but_restart.Place(10, 32 + 70, w, 64);

@@ -35,17 +35,17 @@ namespace RoboMiner2
             this.Dock = DockType.Fill;
             this.ContentOffset = -1;
 
-            chk_sounds = new Checkbox(Texter.Current.txt[Texter.TX_SOUNDS], World.Current.setting_sound, 32, 48, (int)((float)this.MaxWidth * 0.5f) - 20, 32, SoundsChecked);
-            chk_rumble = new Checkbox(Texter.Current.txt[Texter.TX_VIBRATE], World.Current.setting_rumble, 32, 48 + 40, (int)((float)this.MaxWidth * 0.5f) - 20, 32, RumbleChecked);
-            chk_minimap = new Checkbox(Texter.Current.txt[Texter.TX_MINIMAP], World.Current.setting_minimap, 32, 48 + 80, (int)((float)this.MaxWidth * 0.5f) - 20, 32, MiniMapChecked);
-            chk_camtilt = new Checkbox(Texter.Current.txt[Texter.TX_CAMTILT], World.Current.setting_camtilt, 32, 48 + 120, (int)((float)this.MaxWidth * 0.5f) - 20, 32, CamTiltChecked);
+            chk_sounds = new Checkbox(Texter.Current.txt[Texter.TX_SOUNDS], World.Current.setting_sound, 32, 48, (int)(this.MaxWidth * 0.5f) - 20, 32, SoundsChecked);
+            chk_rumble = new Checkbox(Texter.Current.txt[Texter.TX_VIBRATE], World.Current.setting_rumble, 32, 48 + 40, (int)(this.MaxWidth * 0.5f) - 20, 32, RumbleChecked);
+            chk_minimap = new Checkbox(Texter.Current.txt[Texter.TX_MINIMAP], World.Current.setting_minimap, 32, 48 + 80, (int)(this.MaxWidth * 0.5f) - 20, 32, MiniMapChecked);
+            chk_camtilt = new Checkbox(Texter.Current.txt[Texter.TX_CAMTILT], World.Current.setting_camtilt, 32, 48 + 120, (int)(this.MaxWidth * 0.5f) - 20, 32, CamTiltChecked);
 
             this.AddElement(chk_sounds);
             this.AddElement(chk_rumble);
             this.AddElement(chk_minimap);
             this.AddElement(chk_camtilt);
 
-            but_keymapping = new Button(Texter.Current.txt[Texter.TX_KEYMAPPING], 32, 208, (int)((float)this.MaxWidth * 0.5f) - 20, 32, KeyMappingClicked);
+            but_keymapping = new Button(Texter.Current.txt[Texter.TX_KEYMAPPING], 32, 208, (int)(this.MaxWidth * 0.5f) - 20, 32, KeyMappingClicked);
             this.AddElement(but_keymapping);
 
             int i = 0;
@@ -53,7 +53,7 @@ namespace RoboMiner2
             // beyond the dialog height are not clipped here.
             foreach (Texter.Language l in Enum.GetValues(typeof(Texter.Language)))
             {
-                Checkbox cb = new Checkbox(Texter.GetLanguageName(l), Texter.Current.CurrentLanguage == l, (int)((float)this.MaxWidth * 0.5f) + 32, 48 + diff * i, (int)((float)this.MaxWidth * 0.5f) - 20, 32, LangClicked);
+                Checkbox cb = new Checkbox(Texter.GetLanguageName(l), Texter.Current.CurrentLanguage == l, (int)(this.MaxWidth * 0.5f) + 32, 48 + diff * i, (int)(this.MaxWidth * 0.5f) - 20, 32, LangClicked);
                 // The language is stored in Tag so that LangClicked can tell which box was
                 // pressed.
                 cb.Tag = l;
@@ -132,16 +132,16 @@ namespace RoboMiner2
             // Base update runs first, so the layout below uses this frame's Width.
             base.Update(seconds);
 
-            chk_sounds.Place(32, 48, (int)((float)this.Width * 0.5f) - 20, 32);
-            chk_rumble.Place(32, 88, (int)((float)this.Width * 0.5f) - 20, 32);
-            chk_minimap.Place(32, 128, (int)((float)this.Width * 0.5f) - 20, 32);
-            chk_camtilt.Place(32, 168, (int)((float)this.Width * 0.5f) - 20, 32);
-            but_keymapping.Place(32, 208, (int)((float)this.Width * 0.5f) - 20, 32);
+            chk_sounds.Place(32, 48, (int)(this.Width * 0.5f) - 20, 32);
+            chk_rumble.Place(32, 88, (int)(this.Width * 0.5f) - 20, 32);
+            chk_minimap.Place(32, 128, (int)(this.Width * 0.5f) - 20, 32);
+            chk_camtilt.Place(32, 168, (int)(this.Width * 0.5f) - 20, 32);
+            but_keymapping.Place(32, 208, (int)(this.Width * 0.5f) - 20, 32);
 
             int i = 0;
             foreach (Checkbox c in chk_lang)
             {
-                c.Place((int)((float)this.Width * 0.5f) + 32, 48 + diff * i, (int)((float)this.Width * 0.5f) - 20, 32);
+                c.Place((int)(this.Width * 0.5f) + 32, 48 + diff * i, (int)(this.Width * 0.5f) - 20, 32);
                 i++;
             }
 

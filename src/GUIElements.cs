@@ -571,13 +571,13 @@ namespace RoboMiner2
 			if (UseImage) {
 				// The image is inset by a quarter of the height on all sides, so with Height 80 it
 				// sits 20 pixels in from each edge.
-				int off2 = (int)((float)Height * 0.25f);
+				int off2 = (int)(Height * 0.25f);
 				batch.Draw (texture, new Rectangle (GlobalX + off2, GlobalY + off2 , Width - off2* 2,Height - off2 * 2), ImageSourceRect, Color.White);
 			}
 			if (Text.Length > 0) {
 				Vector2 size = font.MeasureString (Text);
-				int offlblx = (int)((float)Width * 0.5f - size.X * 0.5f);
-				int offlbly = (int)((float)Height * 0.5f - size.Y * 0.5f);
+				int offlblx = (int)(Width * 0.5f - size.X * 0.5f);
+				int offlbly = (int)(Height * 0.5f - size.Y * 0.5f);
 				Vector2 pos=new Vector2(GlobalX+offlblx,GlobalY+offlbly);
 				float scale=1;
 				batch.DrawString (font, Text, pos + new Vector2 (1 * scale, 1 * scale), Color.Black, 
@@ -626,7 +626,7 @@ namespace RoboMiner2
 			}
 			// Caps and inset scale with Height against a 128-pixel source, e.g. Height 64 gives s
 			// = 0.5, caps of 16 and an inset of 8.
-			float s = (float)Height / 128.0f;
+			float s = Height / 128.0f;
 			int sb = (int)(32.0f * s);
 			int sb2 = (int)(16.0f * s);
 			batch.Draw (texture, new Rectangle (GlobalX, GlobalY,sb,Height), new Rectangle (320, 128, 32, 128), Color);

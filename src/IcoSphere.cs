@@ -36,7 +36,7 @@ namespace RoboMiner2
     /// Maps an edge to its midpoint vertex so that neighbouring triangles share the same new
     /// vertex; it is only used during construction.
     /// </summary>
-    Dictionary<long, int> cache = new System.Collections.Generic.Dictionary<long, int>();
+    Dictionary<long, int> cache = new Dictionary<long, int>();
 
     float radius = 1.0f;
 

@@ -1137,7 +1137,7 @@ namespace RoboMiner2
             if (((face_cam && !IsDead) || parachute_active))  //spinning spoils the fun
             {
 
-                var target = World.Current.camera.Position - (Vector3)pos_head;
+                var target = World.Current.camera.Position - pos_head;
                 Vector3 currrot = -World.Left;
 
                 // Acos of the normalised dot product gives the unsigned angle between the head's
@@ -1194,7 +1194,7 @@ namespace RoboMiner2
             }
 
             //move in axis of drilling
-            var drillmovetoslot = (Vector3)pos_body + offset_body + offset_drill;
+            var drillmovetoslot = pos_body + offset_body + offset_drill;
             mdrillbody_final *= Matrix.CreateTranslation(drillmovetoslot);
             mdrillhead_final *= Matrix.CreateTranslation(drillmovetoslot);
 

@@ -53,7 +53,7 @@ namespace RoboMiner2
                 int stride = subdiv + 1;
                 // The step is scaled by 10, so a subdiv of 1 produces a 10x10 quad and UVs from 0
                 // to 10, which tile the texture.
-                float step = 1.0f / (float)subdiv;
+                float step = 1.0f / subdiv;
 
                  step *= 10;
                
@@ -64,7 +64,7 @@ namespace RoboMiner2
                 {
                     for (int j = 0; j <= subdiv; j++)
                     {
-                        this.vertices.Add(new ChunkVertexFormat(forward + -left * step * (float)i + up * step * (float)j, forward, new Vector2((float)i * step, (float)j * step), Color.White));
+                        this.vertices.Add(new ChunkVertexFormat(forward + -left * step * i + up * step * j, forward, new Vector2(i * step, j * step), Color.White));
                     }
                 }
 

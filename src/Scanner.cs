@@ -41,7 +41,7 @@ namespace RoboMiner2
                  dir.Normalize();
                  // Atan2 gives an angle measured from +X. Adding 90 degrees turns it into the
                  // needle's frame.
-                 angle = (float)(Math.Atan2((double)dir.Y, (double)dir.X) + Math.PI * 0.5);
+                 angle = (float)(Math.Atan2(dir.Y, dir.X) + Math.PI * 0.5);
 
                  if (pending > 0)
                  {
