@@ -385,12 +385,12 @@ namespace RoboMiner2
                 inventory[ITEM_SCANNER]--;
             }
         }
-        public void PlaceDynamite(int ITEM_NUM)
+        public void PlaceDynamite(int item)
         {
             if (is_falling || IsDead)
                 return;
 
-            if (inventory[ITEM_NUM] > 0)
+            if (inventory[item] > 0)
             {
                 var block = PositionWorld.GetBlock();
 
@@ -398,8 +398,8 @@ namespace RoboMiner2
                 if (block == null || block.Moveable)
                 {
                     World.Current.speech.SetText(Texter.TX_RUNRUN, World.Current.save_roboname);   /*You place a bomb*/
-                    World.Current.AddDynamite(PositionWorld, ITEM_NUM);
-                    inventory[ITEM_NUM]--;
+                    World.Current.AddDynamite(PositionWorld, item);
+                    inventory[item]--;
                 }
             }
         }
@@ -745,7 +745,7 @@ namespace RoboMiner2
         public AniTickerUpDown danceticker = new AniTickerUpDown(5);
         AniTickerUpDown drillrotz = new AniTickerUpDown(5);
         AniTickerUpDown drillroty = new AniTickerUpDown(5);
-        AniTicker360 feedrot = new AniTicker360(5);
+        AniTicker360 feetrot = new AniTicker360(5);
 
 
         public void Update(float seconds)
@@ -1006,7 +1006,7 @@ namespace RoboMiner2
             if (speed < 0.01f)
                 is_moving = false;
 
-            feedrot.Update(speed * 0.1f);
+            feetrot.Update(speed * 0.1f);
         }
 
 
@@ -1154,7 +1154,7 @@ namespace RoboMiner2
 
 
             //foots offset
-            var offset_feet = new Vector3((float)Math.Sin(feedrot.value) * 0.5f, 0, 0);
+            var offset_feet = new Vector3((float)Math.Sin(feetrot.value) * 0.5f, 0, 0);
             offset_feet *= 0.1f;
             Matrix mfootright_final = mhead_base * Matrix.CreateTranslation(pos_foot1 + offset_feet);
             Matrix mfootleft_final = mhead_base * Matrix.CreateTranslation(pos_foot2 - offset_feet);

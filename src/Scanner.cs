@@ -13,7 +13,7 @@ namespace RoboMiner2
         /// <summary>
         /// Shared swing ticker, so all scanners sway in step.
         /// </summary>
-        public static AniTicker360 pendler = new AniTicker360(10);
+        public static AniTicker360 swing = new AniTicker360(10);
         public float angle;
 
         
@@ -22,7 +22,7 @@ namespace RoboMiner2
         /// Seconds of swinging left after placement. The swing amplitude fades linearly from 1 to
         /// 0.
         /// </summary>
-        private float pending = 1;
+        private float swing_time = 1;
 
         public Scanner(int globalx, int globaly)
             : base(globalx, globaly)
@@ -43,15 +43,15 @@ namespace RoboMiner2
                  // needle's frame.
                  angle = (float)(Math.Atan2(dir.Y, dir.X) + Math.PI * 0.5);
 
-                 if (pending > 0)
+                 if (swing_time > 0)
                  {
-                     pending -= seconds;
+                     swing_time -= seconds;
                      // Clamps at 0, so the swing stops for good and the value saved is never
                      // negative.
-                     if (pending < 0) pending = 0;
+                     if (swing_time < 0) swing_time = 0;
                      else
                      {
-                         angle += pendler.sin * pending;
+                         angle += swing.sin * swing_time;
                      }
                  }
         }
@@ -60,7 +60,7 @@ namespace RoboMiner2
         {
             base.Save2Stream(fs);
 
-            fs.Write(BitConverter.GetBytes(this.pending), 0, 4);
+            fs.Write(BitConverter.GetBytes(this.swing_time), 0, 4);
         }
 
         public override void LoadFromStream(System.IO.Stream fs)
@@ -70,7 +70,7 @@ namespace RoboMiner2
             byte[] data = new byte[4];
             fs.Read(data, 0, data.Length);
 
-            this.pending = BitConverter.ToSingle(data, 0);
+            this.swing_time = BitConverter.ToSingle(data, 0);
         }
     }
 }

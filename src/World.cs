@@ -523,7 +523,7 @@ namespace RoboMiner2
             dynamites.RemoveAll(d => d.Finished);
             foreach (var scanner in scanners)
                 scanner.Update(seconds);
-            Scanner.pendler.Update(seconds);
+            Scanner.swing.Update(seconds);
 
             foreach (var p in particles)
             {
