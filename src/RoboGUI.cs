@@ -768,10 +768,9 @@ namespace RoboMiner2
             // and at least one in stock.
             but_parachute.Visible = world.robo.is_falling && world.robo.falling_blockcount > 1 && !world.robo.parachute_active && world.robo.stat_parachutes > 0;
 
-            int block_type = world.robo.PositionWorld.GetBlockType(0,0);
             // A ladder cell, with or without a pillar, shows both ladder buttons unless the robot
             // is dead.
-            but_fullup.Visible = but_fulldn.Visible = !world.robo.IsDead && (block_type == ChunkData.BLOCK_LADDER || block_type == ChunkData.BLOCK_PILLAR_LADDER);
+            but_fullup.Visible = but_fulldn.Visible = !world.robo.IsDead && world.robo.PositionWorld.IsLadder(0, 0);
 
             if (but_parachute.Visible)
             {
